@@ -1,0 +1,184 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace DRADELOR
+{
+	/// <summary>
+	/// Ticks come from a polling thread that checks elapsed time every 10 ms.
+	/// </summary>
+	public class wTimer : IDisposable
+	{
+		private EventHandler tickTimer;
+
+		private readonly AutoResetEvent autoEvent = new AutoResetEvent(initialState: false);
+
+		private readonly AutoResetEvent onTickEvent = new AutoResetEvent(initialState: false);
+
+		private int interval;
+
+		private Thread thTick;
+
+		private Thread thTick2;
+
+		private bool enabled;
+
+		private int tickCount;
+
+		private bool terminate;
+
+		public long stdc;
+
+		public int tsec;
+
+		public wTimer()
+		{
+			Interval = 1000;
+		}
+
+		~wTimer()
+		{
+			Dispose();
+		}
+
+		public void Dispose()
+		{
+			Enabled = false;
+		}
+
+		public event EventHandler TickTimer
+		{
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			add
+			{
+				tickTimer = (EventHandler)System.Delegate.Combine(tickTimer, value);
+			}
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			remove
+			{
+				tickTimer = (EventHandler)System.Delegate.Remove(tickTimer, value);
+			}
+		}
+
+		public int Interval
+		{
+			get
+			{
+				return interval;
+			}
+			set
+			{
+				if (interval != value)
+				{
+					if (Enabled)
+					{
+						lock (new object())
+						{
+							Enabled = false;
+							interval = value;
+							Enabled = true;
+						}
+					}
+					else
+					{
+						interval = value;
+					}
+				}
+			}
+		}
+
+		protected virtual void OnTickTimer()
+		{
+			if (tickTimer != null)
+			{
+				tickTimer(this, new EventArgs());
+			}
+		}
+
+		public bool Enabled
+		{
+			get
+			{
+				return enabled;
+			}
+			set
+			{
+				if (enabled != value)
+				{
+					lock (new object())
+					{
+						ReleaseTimerTick();
+						enabled = value;
+						if (enabled)
+						{
+							thTick = new Thread(thStart);
+							thTick.Start();
+						}
+					}
+				}
+			}
+		}
+
+		private void ReleaseTimerTick()
+		{
+			if (thTick != null && !terminate)
+			{
+				terminate = true;
+				// Blocks until the loop sees terminate, resets it and sets autoEvent.
+				autoEvent.WaitOne();
+			}
+		}
+
+		public int TickCount => tickCount;
+
+		public void thStart()
+		{
+			int second = DateTime.Now.Second;
+			long num = Environment.TickCount;
+			int num2 = 0;
+			tsec = 0;
+			long num3 = 0L;
+			while (!terminate)
+			{
+				if (second != DateTime.Now.Second)
+				{
+					second = DateTime.Now.Second;
+					if (tsec > 0)
+					{
+						// Drift correction: num3 is how far the tick counter has run ahead of
+						// whole wall-clock seconds since the first observed second change.
+						// Example: stdc 300, tsec 2, elapsed 2310 gives num3 10, so tickCount is
+						// reduced by 10 ms.
+						num3 = Environment.TickCount - num - stdc - 1000 * tsec;
+					}
+					else
+					{
+						stdc = Environment.TickCount - num;
+					}
+					tsec++;
+				}
+				long num4 = Environment.TickCount - num3;
+				tickCount = Convert.ToInt32(num4 - num);
+				// Fires at most once per 10 ms pass. Example: tickCount 2500, interval 1000 gives
+				// 2 > num2 1, so one tick. Interval must be nonzero while enabled.
+				if (Convert.ToInt32(tickCount / interval) > num2)
+				{
+					num2 = Convert.ToInt32(tickCount / interval);
+					// Each tick runs on a new thread, so handlers are off the UI thread and may
+					// overlap.
+					thTick2 = new Thread(thOnTick);
+					thTick2.Start();
+				}
+				Thread.Sleep(10);
+			}
+			terminate = false;
+			thTick = null;
+			autoEvent.Set();
+		}
+
+		public void thOnTick()
+		{
+			OnTickTimer();
+		}
+	}
+}
