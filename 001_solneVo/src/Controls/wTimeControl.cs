@@ -312,11 +312,11 @@ namespace solneVo.Controls
 
 				// The text area between the strips is split into equal slots, one per part. The
 				// last slot whose left edge lies left of the tap is selected.
-				tWidth = (this.Width - wTimeControl.cBtnHeight * 2) / tItems;
+				tWidth = (this.Width - this.cBtnHeight * 2) / tItems;
 
 				for (int cind = 0; cind < tItems; cind++)
 				{
-					if (e.X > wTimeControl.cBtnHeight + cind * tWidth)
+					if (e.X > this.cBtnHeight + cind * tWidth)
 						this.m_pos = cind;
 				}
 			}

@@ -58,7 +58,7 @@ namespace DRADELOR
       using (SoundsForm form = new SoundsForm(sounds))
       {
         // Both the access level and the list are read-only, so entries cannot be edited here.
-        form.Access = wControlAccess.Readonly;
+        form.Access = wControlAccess.ReadOnly;
         form.MainCtrl.Title = "List of Sounds";
         form.MainCtrl.ReadOnly = true;
         form.MainCtrl.AddRange(soundNames);
