@@ -39,11 +39,12 @@ namespace solneVo.OS
 	public static class DirectoryEx
 	{
 		/// <summary>
-		/// Files of the folder that match any of the '|'-separated patterns; "" matches every file.
+		/// Files of the folder that match any of the '|'-separated patterns; "" (or null, as
+		/// wTextBoxFile passes when no Filter is set) matches every file.
 		/// </summary>
 		public static string[] GetFiles(string path, string filter, SearchOption searchOption)
 		{
-			if (filter == "")
+			if (string.IsNullOrEmpty(filter))
 				return Directory.GetFiles(path, "*", searchOption);
 			List<string> files = new List<string>();
 			foreach (string pattern in filter.Split('|'))

@@ -118,7 +118,8 @@ namespace solneVo.Audio
 					else
 						Volume = volTo;
 
-					if (sync)
+					// Without a timer the target is already set and nothing would release the wait.
+					if (sync && l > 0)
 					{
 						// Blocks until a tick reaches the target or the timer is released.
 						autoEvent.WaitOne();

@@ -76,7 +76,8 @@ namespace solneVo.Audio
                 if (com != null)
                 {
                     this.ReleaseCurrentMedia();
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(com);
+                    // Only a COM player is released through COM; a managed one just drops it.
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(com)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(com);
                     GC.Collect();
                     com = null;
                 }
@@ -95,15 +96,16 @@ namespace solneVo.Audio
         private bool thTerminated;
         private global::WMPLib.WMPOpenState oldOpenState;
         private global::WMPLib.WMPPlayState oldPlayState;
+        private System.Threading.Thread thPoll;
         /// <summary>
         /// Runs on its own thread and compares the cached states with the live ones every 50 ms, so
         /// change handlers run on this thread, not on the caller's. It ends once stop sets
-        /// thTerminated.
+        /// thTerminated, or once a later play has started another one (thPoll).
         /// </summary>
         private void thState()
         {
             this.thTerminated = false;
-            while (!thTerminated)
+            while (!thTerminated && thPoll == System.Threading.Thread.CurrentThread)
             {
                 if (this.oldOpenState != this.OpenState)
                     comOpenStateChange(this.OpenState);
@@ -511,7 +513,7 @@ namespace solneVo.Audio
             {
                 if (com != null)
                 {
-                    System.Threading.Thread th = new System.Threading.Thread(thState);
+                    System.Threading.Thread th = thPoll = new System.Threading.Thread(thState);
                     th.Start();
                     th = new System.Threading.Thread(thPlayPos);
                     this.com.play();

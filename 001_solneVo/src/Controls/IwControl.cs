@@ -22,7 +22,7 @@ namespace solneVo.Controls
         int FocusableCount { get; }
         Font Font { get; }
         bool Focused { get; }
-        bool AutoScroll { get; }
+        bool AutoScroll { get; set; }
         Color BackColor { get; }
 
         void Invalidate();

@@ -87,7 +87,7 @@ namespace solneVo.Controls
         /// </summary>
         private int thScrollValue;
 
-        private bool doubleClicked;
+        protected bool doubleClicked;
 
         private float scrollStep;
 
@@ -794,8 +794,9 @@ namespace solneVo.Controls
             // Runs through Invoke so it can be called from ThreadScroll. An item above the view
             // becomes the top row. An item below the view becomes the bottom row. Example:
             // DrawCount 6 and index 10 show rows 5..10.
-            if (index > -1 && !disposed)
-                this.Invoke(new EventHandler(delegate(object sender, EventArgs e)
+            // Invoke throws before the handle exists (made when the control is first shown under
+            // Mono), so on the UI thread the step runs directly, as in ViewableItemCount.
+            EventHandler ensure = delegate(object sender, EventArgs e)
                 {
                     if (index < vScrollValue)
                     {
@@ -806,7 +807,9 @@ namespace solneVo.Controls
                         vScrollValue = (index - DrawCount) + 1;
                     }
                     this.Invalidate();
-                }));
+                };
+            if (index > -1 && !disposed)
+                if (this.InvokeRequired) this.Invoke(ensure); else ensure(null, null);
         }
 
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using solneVo.Drawing;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {
@@ -94,10 +95,6 @@ namespace solneVo.Controls
 			border = new wBorderOptions();
 			border.Mode = BorderMode.FixedSingle;
 			border.Edge = false;
-			if (base.Font != null)
-			{
-				base.Font.Dispose();
-			}
 			base.Font = new Font(FontFamily.GenericSansSerif, 10f, FontStyle.Bold);
 		}
 
@@ -310,6 +307,15 @@ namespace solneVo.Controls
 				SelectNextControl();
 				break;
 			}
+		}
+
+		/// <summary>
+		/// The arrow keys reach OnKeyDown, as on the Compact Framework; a desktop form would take them
+		/// for its own focus travel first.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
 		}
 
 		protected virtual void RefreshFace()

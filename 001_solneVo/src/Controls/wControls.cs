@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using solneVo.Drawing;
 using System.Drawing;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {

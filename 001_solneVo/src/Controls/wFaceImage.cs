@@ -2,6 +2,7 @@ using System.Drawing;
 using System.ComponentModel;
 using solneVo.Drawing;
 using solneVo.Controls;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {

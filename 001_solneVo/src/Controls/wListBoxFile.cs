@@ -87,6 +87,10 @@ namespace solneVo.Controls
 		protected override void OnDoubleClick(EventArgs e)
 		{
 			// Double-click raises ItemSelected for any row, folders included.
+			// Without the base call the MouseUp that ends the double-click found doubleClicked
+			// unset and activated the row again, so a file raised ItemSelected twice; the flag is
+			// set here, while the base's own activation (which enters folders) stays out.
+			doubleClicked = true;
 			if (ItemChanged != null)
 				ItemChanged(this, e);
 		}

@@ -249,34 +249,15 @@ namespace solneVo.Controls
         }
 
         /// <summary>
-        /// Reads a non-public instance field by name through reflection. GetField returns null when
-        /// the type has no such field, and the next line then throws.
-        /// </summary>
-        private static object GetPrivateField(object obj, string field)
-        {
-            FieldInfo mi = obj.GetType().GetField(field, BindingFlags.Instance | BindingFlags.GetField | BindingFlags.NonPublic);
-            return mi.GetValue(obj);
-        }
-
-        /// <summary>
-        /// Raises the item's Click handlers by reading the delegate from its "Click" field. The
-        /// delegate is null when no handler is attached, and then nothing runs.
+        /// Raises the item's Click handlers; nothing runs when no handler is attached.
         /// </summary>
         public static void InvokeMenuClick(Control parent, MenuItem menu)
         {
-            EventHandler eventHendler= (EventHandler)GetPrivateField(menu, "Click");
-            if (eventHendler != null)
-            {
-                eventHendler(menu, new EventArgs());
-            }
+            menu.PerformClick();
         }
         private void InvokeMenuPopup(MenuItem menu)
         {
-            EventHandler eventHendler = (EventHandler)GetPrivateField(menu, "Popup");
-            if (eventHendler != null)
-            {
-                eventHendler(menu, new EventArgs());
-            }
+            typeof(MenuItem).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { EventArgs.Empty });
         }
 
         /// <summary>

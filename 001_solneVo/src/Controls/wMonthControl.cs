@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
 using solneVo.Drawing;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {
@@ -126,7 +127,7 @@ namespace solneVo.Controls
         protected override void OnLostFocus(EventArgs e)
         {
             base.OnLostFocus(e);
-            Close();
+            if (Enabled) Close();
         }
 
         #endregion
@@ -576,12 +577,12 @@ namespace solneVo.Controls
                 Left = x;
                 Top = y;
                 BringToFront();
-                Focus();
                 // This runs after Value because the setter does nothing when the date is
                 // unchanged, which would leave a stale hover.
                 m_hoverSel = m_curSel;
             }
             Visible = visible;
+            if (visible) Focus();
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using solneVo.Drawing;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {
@@ -60,11 +61,11 @@ namespace solneVo.Controls
 			mBrush.Color = (Enabled ? ForeColor : SystemColors.GrayText);
 			// The text fills the space between the two arrow zones. Example: width 200, cBtnHeight
 			// 40 gives x 42, width 116.
-			GraphicsEx.DrawLabel(g, base.Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.Solid, FillDirection.LeftToRight, false);
+			GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.Solid, FillDirection.LeftToRight, false);
 			// A startPos of -1 suppresses the focus highlight.
 			if (Focused && Enabled && startPos > -1)
 			{
-				GraphicsEx.DrawLabel(g, base.Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.GradientLabel, FillDirection.TopToBottom, false);
+				GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.GradientLabel, FillDirection.TopToBottom, false);
 			}
 			wControls.DrawRightRLButton(g, this);
 		}

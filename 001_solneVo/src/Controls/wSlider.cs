@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using solneVo.Drawing;
 using System.Windows.Forms;
+using ColorTranslator = solneVo.Drawing.ColorTranslator;
 
 namespace solneVo.Controls
 {

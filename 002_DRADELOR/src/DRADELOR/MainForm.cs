@@ -386,12 +386,12 @@ namespace DRADELOR
             {
                 if (e.KeyCode == dradelorSettings.hkBpmDown)
                 {
-                    mMachine.Mixer.BPM += 1;
+                    mMachine.Mixer.BPM -= 1;
                     e.Handled = true;
                 }
                 else if (e.KeyCode == dradelorSettings.hkBpmUp)
                 {
-                    mMachine.Mixer.BPM -= 1;
+                    mMachine.Mixer.BPM += 1;
                     e.Handled = true;
                 }
                 else if  (e.KeyCode == dradelorSettings.hkPlayStop)
