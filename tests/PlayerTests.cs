@@ -140,13 +140,17 @@ namespace Tests
         [Fact]
         public void PlayAnIntervalPausesAtItsEndWithTheVolumeBack()
         {
-            var p = New(new wMPlayerBase());
-            p.FileName = Wav("a.wav", 2000);
-            p.Volume = 80;
-            p.Play(1.0, 0.2);
-            Assert.True(WaitFor(() => p.PlayState == WMPPlayState.wmppsPaused && p.Position > 1));
-            Assert.InRange(p.Position, 1.15, 1.6);
-            Assert.Equal(80u, p.Volume);
+            // The volume set by the caller, or a new player's own 100.
+            foreach (uint? volume in new uint?[] { 80, null })
+            {
+                var p = New(new wMPlayerBase());
+                p.FileName = Wav(volume + "a.wav", 2000);
+                if (volume != null) p.Volume = volume.Value;
+                p.Play(1.0, 0.2);
+                Assert.True(WaitFor(() => p.PlayState == WMPPlayState.wmppsPaused && p.Position > 1));
+                Assert.InRange(p.Position, 1.15, 1.6);
+                Assert.Equal(volume ?? 100, p.Volume);
+            }
         }
 
         [Fact]
@@ -217,19 +221,22 @@ namespace Tests
         {
             var p = New(new wMPlayerBase());
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            p.VolumeChange(0, 100, 300, true);
-            Assert.Equal(100u, p.Volume);
-            Assert.InRange(watch.ElapsedMilliseconds, 100, 1500);
+            // Steps of 2 stop at an odd target and take the whole duration.
+            p.VolumeChange(0, 99, 300, true);
+            Assert.Equal(99u, p.Volume);
+            Assert.InRange(watch.ElapsedMilliseconds, 270, 1500);
             p.VolumeChange(100, 20, 240, false);
             Assert.InRange(p.Volume, 21u, 100u);
             Assert.True(WaitFor(() => p.Volume == 20, 1500));
+            p.VolumeChange(5, 0, 50, true);
+            Assert.Equal(0u, p.Volume);
         }
 
         [Fact]
         public void VolumeChangeSyncShorterThanTheGapReturnsAtTheTarget()
         {
             var p = New(new wMPlayerBase());
-            Assert.True(Task.Run(() => p.VolumeChange(0, 100, 50, true)).Wait(2000));
+            Assert.True(Task.Run(() => p.VolumeChange(0, 100, 40, true)).Wait(2000));
             Assert.Equal(100u, p.Volume);
         }
 

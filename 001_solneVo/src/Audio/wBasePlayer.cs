@@ -53,14 +53,14 @@ namespace solneVo.Audio
 
 		private void trVolumeEffectTick(object stateInfo)
 		{
-			// Each tick moves the volume by volStep and ends the fade once the target is reached
-			// or passed; an exception from Volume also ends it and releases waiters.
+			// Each tick moves the volume by volStep, no further than the target, and ends the fade once
+			// it is reached or passed; an exception from Volume also ends it and releases waiters.
 			int next = (int)volEnd;
 			try
 			{
 				next	= (int)Volume;
 				next	+= volStep;
-				Volume	= (uint)next;
+				Volume	= (uint)(volStep > 0 ? Math.Min(next, (int)volEnd) : Math.Max(next, (int)volEnd));
 				if ((next >= volEnd && volStep > 0) || (next <= volEnd && volStep < 0 ))
 				{
 					ReleaseVolumeTimer();
@@ -103,12 +103,12 @@ namespace solneVo.Audio
 					// Volume changes by 2 units per tick.
 					volStep			= (volTo > volFrom) ? 2 : -2;
 					volEnd			= volTo;
-					// Tick interval is the duration per volume unit, e.g. 2000 ms over 0 to 100
-					// gives 20 ms. The uint difference wraps when falling, but the int cast and
+					// Tick interval is the duration per step of 2 units, e.g. 2000 ms over 0 to 100
+					// gives 40 ms. The uint difference wraps when falling, but the int cast and
 					// Abs recover it: 10 - 50 gives -40, then 40.
-					int l = msDuration / Math.Abs((int)(volTo - volFrom));
-					// A duration shorter than the volume difference gives an interval of 0, so the
-					// target is set at once without a timer.
+					int l = 2 * msDuration / Math.Abs((int)(volTo - volFrom));
+					// A duration shorter than half the volume difference gives an interval of 0, so
+					// the target is set at once without a timer.
 					if (l > 0)
 					{
 						Volume			= volFrom;

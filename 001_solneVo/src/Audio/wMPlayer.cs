@@ -299,7 +299,7 @@ namespace solneVo.Audio
 
             }
         }
-        private uint volume = 0;
+        private uint volume = 100;
         ///<summary>
         /// Get or set the volume. Values 0-100.
         ///</summary>
