@@ -16,7 +16,6 @@ namespace Tests
     public class FilesListsTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "files-" + Guid.NewGuid().ToString("N"));
-        readonly string sep = Path.DirectorySeparatorChar.ToString();
 
         public FilesListsTests()
         {
@@ -26,15 +25,25 @@ namespace Tests
                 File.WriteAllText(Path.Combine(dir, f), "x");
         }
 
-        public void Dispose()
+        public void Dispose() => Directory.Delete(dir, true);
+
+        // Opens the list dialog's Menu soft key and picks a row of it by its digit.
+        static void Popup(Form f, char digit)
         {
-            Directory.Delete(dir, true);
+            f.Menu.MenuItems[1].PerformClick();
+            Ui.Pump(50);
+            Ui.Char(f.Controls.OfType<wPopupMenu>().Last(), digit);
         }
 
-        static string[] Rows(wBaseListBox lb)
+        // Types a line into the list dialog's open editor and commits it with Enter.
+        static void Commit(wListBoxDialog f, string text)
         {
-            return Enumerable.Range(0, lb.Count).Select(i => lb[i].Text).ToArray();
+            TextBox editor = f.MainCtrl.Controls.OfType<TextBox>().Single();
+            editor.Text = text;
+            Ui.Char(editor, '\r');
         }
+
+        static string[] Rows(wBaseListBox lb) => Enumerable.Range(0, lb.Count).Select(i => lb[i].Text).ToArray();
 
         wListBoxFile NewFileList(string filter, bool onlyDir)
         {
@@ -56,14 +65,14 @@ namespace Tests
                 Assert.Equal(new[] { "Alpha", "beta", "a.wav", "b.txt" }, Rows(lb));
                 Assert.Equal(new[] { 0, 0, 1, 1 }, Enumerable.Range(0, 4).Select(i => lb[i].ImageIndex));
                 Ui.Char(lb, '\r');
-                Assert.Equal(dir + sep + "Alpha", lb.CurrentDirectory);
+                Assert.Equal(Path.Combine(dir, "Alpha"), lb.CurrentDirectory);
                 Assert.Equal(new[] { "inner.wav" }, Rows(lb));
                 Assert.Equal(0, picked);
                 Ui.Char(lb, '\r');
                 Assert.Equal(1, picked);
                 Assert.Equal(Path.Combine(dir, "Alpha", "inner.wav"), lb.FileName);
                 lb.UpDirectory();
-                Assert.Equal(dir + sep, lb.CurrentDirectory);
+                Assert.Equal(dir + Path.DirectorySeparatorChar, lb.CurrentDirectory);
                 Assert.Equal(4, lb.Count);
             }
         }
@@ -103,8 +112,7 @@ namespace Tests
                 lb.ItemSelected += (s, e) => picked++;
                 lb.SelectedIndex = 0;
                 int y = 2 * solneVo.Drawing.GDI.ItemHeight + 5; // row 2: a.wav
-                Ui.Msg(lb, 0x201, 1, 10, y);
-                Ui.Msg(lb, 0x202, 0, 10, y);
+                Ui.Tap(lb, 10, y);
                 Ui.Msg(lb, 0x203, 1, 10, y);
                 Ui.Msg(lb, 0x202, 0, 10, y);
                 Assert.Equal("a.wav", lb.Text);
@@ -115,19 +123,23 @@ namespace Tests
         [Fact]
         public void FileDialogReturnsThePickedFileOrTheGivenNameOnCancel()
         {
+            // Opened on the file's folder, the list under the path label; Up, then Enter on b.txt.
             string start = Path.Combine(dir, "Alpha", "inner.wav");
+            bool listUnderPath = false;
             Ui.Answer<wFileDialog>(
-                f => f.Menu.MenuItems[0].PerformClick(),      // Up
+                f => listUnderPath = f.Controls.OfType<wListBoxFile>().Single().Top == f.Controls.OfType<wLabelGrd>().Single().Bottom,
+                f => f.Menu.MenuItems[0].PerformClick(),
                 f => Ui.Char(f.Controls.OfType<wListBoxFile>().Single(), '4'),
                 f => Ui.Char(f.Controls.OfType<wListBoxFile>().Single(), '\r'));
             Assert.Equal(Path.Combine(dir, "b.txt"), wFileDialog.ShowDlg(start));
+            Assert.True(listUnderPath);
 
             Ui.Answer<wFileDialog>(f => f.DialogResult = DialogResult.Cancel);
             Assert.Equal(start, wFileDialog.ShowDlg(start, "*.txt"));
         }
 
         [Fact]
-        public void TextBoxFileButtonAndEnterOpenTheDialog()
+        public void TextBoxFileOpensTheDialogFromItsButtonOrEnter()
         {
             using (var box = new wTextBoxFile { Bounds = new System.Drawing.Rectangle(0, 0, 200, 30), Text = Path.Combine(dir, "a.wav") })
             {
@@ -141,7 +153,7 @@ namespace Tests
 
                 // Enter in the edit field opens it too; Cancel leaves the name and raises nothing.
                 box.Focus();
-                Ui.Pump();
+                Ui.Pump(50);
                 Ui.Answer<wFileDialog>(f => f.DialogResult = DialogResult.Cancel);
                 Ui.Char(box.Controls.OfType<TextBox>().Single(), '\r');
                 Assert.Equal(Path.Combine(dir, "b.txt"), box.FileName);
@@ -154,11 +166,11 @@ namespace Tests
         {
             var list = new List<string> { "one", "two", "three" };
             Ui.Answer<wListBoxDialog>(
-                f => Ui.Popup(f, '1'),                                     // New
-                f => Ui.Commit(f, "four"),
-                f => { f.MainCtrl.SelectedIndex = 1; Ui.Popup(f, '3'); }, // Remove "two"
-                f => { Ui.Popup(f, '2'); Ui.Commit(f, "THREE"); },        // Edit
-                f => f.Menu.MenuItems[0].PerformClick());                  // Done
+                f => Popup(f, '1'), // New
+                f => Commit(f, "four"),
+                f => { f.MainCtrl.SelectedIndex = 1; Popup(f, '3'); }, // Remove "two"
+                f => { Popup(f, '2'); Commit(f, "THREE"); }, // Edit
+                f => f.Menu.MenuItems[0].PerformClick()); // Done
             Assert.Equal(DialogResult.OK, wListBoxDialog.ShowDlg(list, "Words", wControlAccess.FullControl));
             Assert.Equal(new[] { "one", "THREE", "four" }, list);
         }
@@ -170,15 +182,15 @@ namespace Tests
             File.WriteAllLines(file, new[] { "a", "b" });
             // Change: New and Remove stay shut, Edit works, and Done writes the file.
             Ui.Answer<wListBoxDialog>(
-                f => Ui.Popup(f, '1'),
-                f => Ui.Popup(f, '3'),
-                f => { Ui.Popup(f, '2'); Ui.Commit(f, "A"); },
+                f => Popup(f, '1'),
+                f => Popup(f, '3'),
+                f => { Popup(f, '2'); Commit(f, "A"); },
                 f => f.Menu.MenuItems[0].PerformClick());
             Assert.Equal(DialogResult.OK, wListBoxDialog.ShowDlg(file, "Lines", wControlAccess.Change));
             Assert.Equal(new[] { "A", "b" }, File.ReadAllLines(file));
 
             // Cancel writes back the lines as read.
-            Ui.Answer<wListBoxDialog>(f => { Ui.Popup(f, '2'); Ui.Commit(f, "zzz"); }, f => Ui.Popup(f, '4'));
+            Ui.Answer<wListBoxDialog>(f => { Popup(f, '2'); Commit(f, "zzz"); }, f => Popup(f, '4'));
             Assert.Equal(DialogResult.Cancel, wListBoxDialog.ShowDlg(file, "Lines", wControlAccess.Change));
             Assert.Equal(new[] { "A", "b" }, File.ReadAllLines(file));
 

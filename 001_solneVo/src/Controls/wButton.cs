@@ -140,6 +140,15 @@ namespace solneVo.Controls
 
             base.OnMouseUp(e);
         }
+        /// <summary>
+        /// Mono raises Click for a tap lifted off the button as well; such a tap left the button
+        /// released (OnMouseMove), and raises none, as on Windows.
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            if (pressed)
+                base.OnClick(e);
+        }
         #endregion
     }
 

@@ -8,7 +8,9 @@ namespace solneVo.Controls
     {
         
         #region Вспомагательные переменные
-        protected string text;
+        // Mono names the window it creates after Text and throws on null, so a control shown
+        // before its Text is set hung the form: the text starts empty.
+        protected string text = "";
         private StringAlignment bl;
         private StringAlignment bm;        
         protected Point difXY = new Point(0,0);

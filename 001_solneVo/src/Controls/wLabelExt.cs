@@ -46,7 +46,16 @@ namespace solneVo.Controls
         }
         protected override void DrawBackFace(Graphics g)
         {
+            // The base lays the text out in the label, where a text wider than the label wraps
+            // (a marquee of broken lines): it draws the face without it, and the text is laid out
+            // here as one line, as wide as textWidth, moved by LineXOffset. The border stays on top.
+            string line = text;
+            text = null;
             base.DrawBackFace(g);
+            text = line;
+            if (text != null)
+                solneVo.Drawing.GraphicsEx.DrawString(g, text, new Rectangle(0, 0, Math.Max(Width, textWidth + 1), Height), Font, ForeColor, TextAlignment, LineAlignment, TextShift.X + DifXY.X, TextShift.Y + DifXY.Y);
+            Border.DrawBorder(g, this);
         }
         #endregion
         private int textWidth;

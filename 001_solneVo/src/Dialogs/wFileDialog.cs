@@ -214,6 +214,9 @@ namespace solneVo.Dialogs
 			this.ClientSize = new System.Drawing.Size(176, 180);
 			this.Controls.Add(this.fileListBox);
 			this.Controls.Add(this.lbPath);
+			// Controls.Add leaves a child that Parent already added in its place under Mono (.NET
+			// sends it to the back), so the path label is sent back here to be docked first.
+			this.lbPath.SendToBack();
             this.Menu = this.mainMenu;
 			this.Name = "wFileDialog";
 			this.Text = "Select File";
