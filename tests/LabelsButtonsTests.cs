@@ -284,6 +284,9 @@ namespace Tests
                 form.TfKeyOptions = new TouchFlowKeyOptions { kdLeft = true, kuLeft = true, kdUp = true };
                 form.Show();
                 Ui.Pump(50);
+                // A mouse hovering across the form, no button held: nothing.
+                Ui.Msg(form, 0x200, 0, 150, 10);
+                Ui.Msg(form, 0x200, 0, 10, 150);
                 // A 100 px drag to the left, a pixel at a time: a step each 30 px, a key-up at the end.
                 Ui.Msg(form, 0x201, 1, 150, 100);
                 for (int x = 149; x >= 50; x--)

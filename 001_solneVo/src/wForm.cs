@@ -278,6 +278,9 @@ namespace solneVo
         /// </summary>
         protected override void OnMouseMove(MouseEventArgs e)
         {
+            // Only a drag (the left button held, as a finger on the screen) flows; a hovering
+            // mouse does not.
+            if (e.Button != MouseButtons.Left) { base.OnMouseMove(e); return; }
             //Get deltas
             int deltaX = mouseMoveCoord.X - e.X;
             int deltaY = mouseMoveCoord.Y - e.Y;

@@ -70,6 +70,8 @@ namespace solneVo.Controls
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            // Only a drag (the left button held) moves the text; a hovering mouse does not.
+            if (e.Button != MouseButtons.Left) return;
 
             // Set Scrolling Direction
             scroolStep = e.X - mouseDifX < 0 ? 1 : -1;

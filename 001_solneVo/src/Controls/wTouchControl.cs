@@ -59,6 +59,9 @@ namespace solneVo.Controls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
+			// Only a drag (the left button held, as a finger on the screen) flows; a hovering
+			// mouse does not.
+			if (e.Button != MouseButtons.Left) { base.OnMouseMove(e); return; }
 			// Deltas are measured from the last step point, not the press point. Each move event
 			// beyond 20 px emits one flow event and resets that axis.
 			int num = mouseMoveCoord.X - e.X;
