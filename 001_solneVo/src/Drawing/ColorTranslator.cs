@@ -50,12 +50,16 @@ namespace solneVo.Drawing
             get { return SystemColors.Highlight; }
         }
 
+        private static Color menuColor = SystemColors.MenuText;
+
         /// <summary>
-        /// Face of the popup menus, under item text in BackColor.
+        /// Face of the popup menus, under item text in BackColor. A program sets it from its
+        /// options; menus opened afterwards use it.
         /// </summary>
         public static Color MenuColor
         {
-            get { return SystemColors.MenuText; }
+            get { return menuColor; }
+            set { menuColor = value; }
         }
 
         public static Color BorderColor

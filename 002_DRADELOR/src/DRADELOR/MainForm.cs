@@ -507,6 +507,8 @@ namespace DRADELOR
 
         private void RefreshOptions()
         {
+            // The popup menus are drawn in the library's menu colour, the Options "Menu" colour.
+            solneVo.Drawing.ColorTranslator.MenuColor = dradelorSettings.MenuColor;
         }
 
         private void ShowSounds(PatternItem settings)
@@ -564,7 +566,9 @@ namespace DRADELOR
 
 		private void miHelpX_Click(object sender, System.EventArgs e)
 		{
-            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(ApplicationEx.StartupPath + "\\Help.htm", "");
+            // Mono's shell execute does not hand a document to the desktop's opener, so xdg-open
+            // (xdg-utils) is started with the page's full path, quoted.
+            System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + System.IO.Path.Combine(ApplicationEx.StartupPath, "Help.htm") + "\"");
 			startInfo.UseShellExecute = true;
 			System.Diagnostics.Process.Start(startInfo);
 		}
