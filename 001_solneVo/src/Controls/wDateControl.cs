@@ -98,6 +98,7 @@ namespace solneVo.Controls
 			{
 				case System.Windows.Forms.Keys.Down:
 					m_pos += 1;
+					lastVal = 0;
 					if (m_pos == 3)
 					{
 						m_pos = 0;
@@ -106,6 +107,7 @@ namespace solneVo.Controls
 					break;
 				case System.Windows.Forms.Keys.Up:
 					m_pos -= 1;
+					lastVal = 0;
 					if (m_pos < 0)
 					{
 						m_pos = 0;
@@ -133,6 +135,7 @@ namespace solneVo.Controls
 				e.Handled = true;
 				// Backspace and Escape return the selection to the day.
 				m_pos = 0;
+				lastVal = 0;
 			}
 			try
 			{

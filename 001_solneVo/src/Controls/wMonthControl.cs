@@ -446,7 +446,7 @@ namespace solneVo.Controls
                 }
                 else
                 {
-                    m_firstDate = m_firstDate.AddDays(1);
+                    m_firstDate = m_firstDate.AddDays(m_firstDate.Day == 1 ? -6 : 1);
                 }
             }
         }

@@ -205,9 +205,9 @@ namespace solneVo.Controls
 			// Runs on a worker so the UI thread stays free to deliver MouseUp or KeyUp, which set
 			// rlkFinished and end the repeat. The first step is immediate; with TouchKeyPress
 			// false, steps repeat after the double-click delay.
+			rlkFinished = false;
 			new Thread((ThreadStart)delegate
 			{
-				rlkFinished = false;
 				OnLeftKey(sender, e);
 				if (!TouchKeyPress)
 				{
@@ -248,9 +248,9 @@ namespace solneVo.Controls
 			{
 				if (rlkFinished)
 				{
+					rlkFinished = false;
 					new Thread((ThreadStart)delegate
 					{
-						rlkFinished = false;
 						OnRightKey(sender, e);
 						if (!TouchKeyPress)
 						{

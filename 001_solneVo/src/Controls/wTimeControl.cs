@@ -208,6 +208,7 @@ namespace solneVo.Controls
 					// Moving past the last part wraps to hours and passes the key to the base
 					// control.
 					this.m_pos += 1;
+					lastVal = 0;
 					if ((this.m_pos == 3 || (this.m_format == DatePickerFormat.Short && this.m_pos == 2))
 						 && ((IsMilitaryTime == false)) || ((this.m_pos == 4 || (this.m_format == DatePickerFormat.Short && this.m_pos == 3)) && IsMilitaryTime))
 					{
@@ -217,6 +218,7 @@ namespace solneVo.Controls
 					break;
 				case System.Windows.Forms.Keys.Up:
 					this.m_pos -= 1;
+					lastVal = 0;
 					if (this.m_pos < 0)
 					{
 						this.m_pos = 0;
@@ -243,6 +245,7 @@ namespace solneVo.Controls
 				{
 					e.Handled = true;
 					this.m_pos = -1;
+					lastVal = 0;
 				}
 				if (wControls.IsNumericKey((System.Windows.Forms.Keys)(e.KeyChar)))
 				{
@@ -308,6 +311,7 @@ namespace solneVo.Controls
 				}
 
 				this.m_pos = -1;
+				lastVal = 0;
 				int tWidth;
 
 				// The text area between the strips is split into equal slots, one per part. The
