@@ -85,8 +85,10 @@ namespace solneVo.Controls
         {
             if (m_TextBox != null)
             {
-                m_TextBox.Dispose();
+                // Cleared first: disposing the focused field raises its LostFocus, which releases again.
+                TextBox textBox = m_TextBox;
                 m_TextBox = null;
+                textBox.Dispose();
             }
         }
 
