@@ -255,7 +255,7 @@ namespace solneVo.Controls
         {
             menu.PerformClick();
         }
-        private void InvokeMenuPopup(MenuItem menu)
+        internal static void InvokeMenuPopup(MenuItem menu)
         {
             typeof(MenuItem).GetMethod("OnPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { EventArgs.Empty });
         }
@@ -820,6 +820,9 @@ namespace solneVo.Controls
                     if (mis.MenuItems != null && mis.MenuItems.Count > 0 && 
                         (KeyCode == Keys.Right || KeyCode == Keys.Return || this.IsNumericKey(KeyCode)))
                     {
+                        // As for the soft keys, the item's Popup and Click handlers run first.
+                        wMenu.InvokeMenuPopup(mis);
+                        wMenu.InvokeMenuClick((Control)this.Parent, mis);
                         this.childMenu = new wPopupMenu(this, this.Parent, this.ownerMenu);
                         this.childMenu.ShowMenu(mis);
                         return;

@@ -531,9 +531,9 @@ namespace DRADELOR
 
         private void PlayMode(bool playMode)
         {
-            // The pattern is written when entering edit mode, and also from OnClosed, which passes
-            // false.
-            if (!playMode) mMachine.Write();
+            // The pattern is written on entering and on leaving edit mode, and also from OnClosed,
+            // which passes false.
+            mMachine.Write();
 
             plMain.Editable = !playMode;
             cbPatterns.Visible = playMode;
