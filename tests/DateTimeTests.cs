@@ -36,21 +36,15 @@ namespace Tests
             form.Controls.Add(c);
             form.Show();
             c.Focus();
-            Pump(100);
+            Ui.Pump(100);
             return c;
-        }
-
-        static void Pump(int ms = 20)
-        {
-            for (var sw = Stopwatch.StartNew(); sw.ElapsedMilliseconds < ms; Thread.Sleep(5))
-                Application.DoEvents();
         }
 
         static void Raise(Control c, string handler, EventArgs e)
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null)
                 .Invoke(c, new object[] { e });
-            Pump();
+            Ui.Pump(20);
         }
 
         static void Key(Control c, params Keys[] keys)
@@ -213,11 +207,11 @@ namespace Tests
             // Holding the right arrow steps the seconds until it is let go.
             var right = new Point(t.Width - 5, t.Height / 2);
             Raise(t, "OnMouseDown", At(right));
-            Pump(SystemInformation.DoubleClickTime + 400);
+            Ui.Pump(SystemInformation.DoubleClickTime + 400);
             Raise(t, "OnMouseUp", At(right));
-            Pump(200);
+            Ui.Pump(200);
             DateTime held = t.Value;
-            Pump(200);
+            Ui.Pump(200);
             Assert.Equal(held, t.Value);
             Assert.True(held > new DateTime(2024, 4, 16, 0, 42, 31));
 

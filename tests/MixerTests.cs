@@ -75,7 +75,7 @@ namespace Tests
             return ms.ToArray();
         }
 
-        static short[] ReadWav(string file)
+        internal static short[] ReadWav(string file)
         {
             byte[] bytes = File.ReadAllBytes(file);
             Assert.Equal("data", System.Text.Encoding.ASCII.GetString(bytes, 36, 4));

@@ -55,21 +55,11 @@ namespace Tests
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static void Pump(int ms)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (sw.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
         static MainForm Start()
         {
             MainForm form = new MainForm();
             form.Show();
-            Pump(300);
+            Ui.Pump(300);
             return form;
         }
 
@@ -194,7 +184,7 @@ namespace Tests
             // with the grid focused (a tap), the form sees each key first (KeyPreview)
             DRADELOR.Rhythm.RythmMachineApp machine = Field<DRADELOR.Rhythm.RythmMachineApp>(form, "mMachine");
             Field<BeatControl>(form, "plMain").Focus();
-            Pump(100);
+            Ui.Pump(100);
             Action<Keys> press = k => typeof(MainForm).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(k) });
             press(Keys.P);
             Assert.True(machine.IsPlaying);
@@ -217,10 +207,10 @@ namespace Tests
                 Click(form, "miOptions");
                 Click(form, "miPlay");
                 for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 8); i++)
-                    Pump(50);
+                    Ui.Pump(50);
                 Click(form, "miPlay");
                 form.Close();
-                Pump(300);
+                Ui.Pump(300);
             }
             finally
             {
@@ -260,7 +250,7 @@ namespace Tests
                 MainForm form = Start();
                 Click(form, "miHelpX");
                 for (int i = 0; i < 100 && !File.Exists(log); i++)
-                    Pump(50);
+                    Ui.Pump(50);
                 form.Close();
             }
             finally
