@@ -52,6 +52,21 @@ namespace Tests
         }
 
         [Fact]
+        public void WaveOutPlayerImplCountsEveryQueuedBufferAndRefusesADeviceThatDoesNotOpen()
+        {
+            WaveFormat format = new WaveFormat(44100, 16, 1);
+            // one buffer of half a second, queued at once and playing for all of the wait
+            WaveOutPlayerImpl player = new WaveOutPlayerImpl(0, format, 44100, 1, null);
+            Stopwatch clock = Stopwatch.StartNew();
+            while (player.GetBufferedSize() == 0 && clock.ElapsedMilliseconds < 300)
+                Thread.Sleep(5);
+            Assert.Equal(44100, player.GetBufferedSize());
+            player.Dispose();
+
+            Assert.ThrowsAny<Exception>(() => new WaveOutPlayerImpl(WaveOutPlayerImpl.DeviceCount, format, 4096, 2, null));
+        }
+
+        [Fact]
         public void WaveOutPlayerPlaysTheCallbackAtTheFormatsRateIntoWaveOutFile()
         {
             string file = Path.Combine(Path.GetTempPath(), "waveout-" + Guid.NewGuid() + ".wav");

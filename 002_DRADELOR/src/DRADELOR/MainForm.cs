@@ -497,9 +497,10 @@ namespace DRADELOR
 
 				this.cbPatterns.Items.Clear();
                 this.cbPatterns.Items.AddRange(Patterns.Names);
+                this.cbPatterns.Items.Sort();
                 // Selecting an item raises cbPatterns_SelectedIndexChanged, which loads that
                 // pattern into the machine.
-                this.cbPatterns.SelectedIndex = this.cbPatterns.Items.Count - 1;
+                this.cbPatterns.SelectedIndex = this.cbPatterns.Items.IndexOf(settings.Name);
                 mMachine.Refresh();
             }
         }

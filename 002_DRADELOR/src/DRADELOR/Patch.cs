@@ -72,7 +72,7 @@ namespace DRADELOR {
         /// <param name="type">A type in the assembly containing the patch resource.</param>
         /// <param name="resourceName">The resource anem as when you would access it from the class.</param>
         public Patch(Type type, string resourceName)
-            : this(Assembly.GetExecutingAssembly().GetManifestResourceStream(type, resourceName)) {
+            : this(type.Assembly.GetManifestResourceStream(type, resourceName)) {
         }
         #endregion
 

@@ -154,7 +154,7 @@ namespace DRADELOR
 
     /// <summary>
     /// Reads fields in the exact order Save writes them. Exactly ten sound records and ten beat
-    /// strings are expected. A read error is swallowed and keeps whatever was read so far.
+    /// strings are expected. A read error is swallowed and leaves the Initialize defaults.
     /// </summary>
     public void Load(string fileName, bool defaultValues)
     {
@@ -193,7 +193,7 @@ namespace DRADELOR
           }
         }
       }
-      catch (Exception) { }
+      catch (Exception) { Initialize(); }
     }
 
     /// <summary>

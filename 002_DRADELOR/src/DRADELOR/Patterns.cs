@@ -57,6 +57,7 @@ namespace DRADELOR
       if (list.Length == 0)
       {
         PatternItem item = new PatternItem(DefaultPatternName, true, true);
+        Items.Clear();
         Items.Add(item);
       }
       else

@@ -67,7 +67,7 @@ namespace DRADELOR.Controls
 
     ~BarControl()
     {
-      Dispose(true);
+      Dispose(false);
     }
 
     protected override void Dispose(bool disposing)

@@ -81,8 +81,9 @@ namespace DRADELOR.Rhythm
 
 		public void Dispose()
 		{
-			// Runs before the mixer is disposed, because GetTracks reads from it.
-			Write();
+			// Runs before the mixer is disposed, because GetTracks reads from it; a second call finds
+			// no mixer and has nothing to write.
+			if (Mixer != null) Write();
 
 			if (Mixer != null)
 			{

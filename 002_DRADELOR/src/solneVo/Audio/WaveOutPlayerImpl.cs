@@ -24,7 +24,9 @@ namespace solneVo.Audio {
             // with silence at 0; this byte fills buffers when there is no fill callback.
             m_zero = (format.wBitsPerSample == 8) ? (byte)128 : (byte)0;
             m_FillProc = fillProc;
-            WaveNative.waveOutOpen(out m_WaveOut, device, format, IntPtr.Zero, 0, 0);
+            int result = WaveNative.waveOutOpen(out m_WaveOut, device, format, IntPtr.Zero, 0, 0);
+            if (result != WaveNative.MMSYSERR_NOERROR)
+                throw new Exception("WaveOutPlayerImpl : waveOutOpen failed with error " + result);
             uint vol;
             // The device's current volume is read back and reapplied, so opening the player does
             // not change the level.
@@ -96,9 +98,12 @@ namespace solneVo.Audio {
         }
         public int GetBufferedSize() {
             int buffered = 0;
-            for (WaveOutBuffer b = m_Buffers; b.NextBuffer != m_Buffers; b = b.NextBuffer) {
+            WaveOutBuffer b = m_Buffers;
+            do {
                 buffered += b.Buffered;
+                b = b.NextBuffer;
             }
+            while (b != m_Buffers);
             return buffered;
         }
 
