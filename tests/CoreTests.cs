@@ -121,6 +121,16 @@ namespace Tests
                 }
                 Assert.True(done);
                 Assert.Equal("saved by the other instance", reader.Text);
+                // After a Load of its own the reader still reloads the other instance's next save.
+                for (int i = 0; i < 50 && !reader.NeedReload; i++)
+                    Thread.Sleep(20);
+                reader.Load();
+                reloaded.Reset();
+                Thread.Sleep(200);
+                writer.Text = "saved again";
+                writer.Save();
+                Assert.True(reloaded.WaitOne(2000));
+                Assert.Equal("saved again", reader.Text);
             }
             finally
             {

@@ -263,11 +263,14 @@ namespace solneVo
 		private bool _OnlyReloadFlag;
 
 		private bool activeLiseners = true;
+		private bool ownSave;
 
 		protected SafeFileEx(string fileName) : base(fileName)
 		{
 			// Each instance runs its own listener thread until Dispose.
 			Thread listener = new Thread(new ThreadStart(thListenerReLoad));
+			// A background thread does not keep the process alive when Dispose is not called.
+			listener.IsBackground = true;
 			listener.Start();
 		}
 
@@ -291,12 +294,13 @@ namespace solneVo
 		{
 			while (activeLiseners)
 			{
-				// After this instance's own Save, needReload is false, so its own signal causes no
-				// reload; the flag is then set again for the next signal.
+				// After this instance's own Save, ownSave is set, so its own signal causes no
+				// reload; a signal of another saver reloads even after a Load of this instance.
 				if (IPC.WaitForEvent("ReLoad_" + FileName) && activeLiseners)
 				{
-					if (needReload && !OnlyReloadFlag)
+					if (!ownSave && !OnlyReloadFlag)
 						Load();
+					ownSave = false;
 					needReload = true;
 				}
 			}
@@ -305,6 +309,7 @@ namespace solneVo
 		public override void Save()
 		{
 			base.Save();
+			ownSave = true;
 			IPC.RaiseEvent("ReLoad_" + FileName);
 		}
 	}
