@@ -101,8 +101,13 @@ namespace Tests
         {
             string file = Path.Combine(dir, "settings.txt");
             File.WriteAllText(file, "kept");
-            var f = new TextFile(file) { Fails = 2 };
-            f.Load();
+            var f = new TextFile(file);
+            // Each success gives the next failures their full number of attempts again.
+            for (int i = 0; i < 3; i++)
+            {
+                f.Fails = 2;
+                f.Load();
+            }
             Assert.Equal("kept", f.Text);
             f.Fails = 100;
             var e = Assert.Throws<Exception>(() => f.Load());

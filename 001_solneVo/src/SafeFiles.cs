@@ -105,16 +105,20 @@ namespace solneVo
 			{
 				try
 				{
-					// The file is opened and closed again before Read, so no lock is held while
-					// reading.
-					WaitForAccess(FileName, FileAccess.ReadWrite);
- 					Read();
-					needReload = false;
+					// The file is opened and closed again before Read, so no file lock is held while
+					// reading; saveLock keeps a reload by the listener apart from a Save or Load.
+					lock(saveLock)
+					{
+						WaitForAccess(FileName, FileAccess.ReadWrite);
+						Read();
+						needReload = false;
+						cntAttempt = 5;
+					}
 				}
 				catch (Exception e)
 				{
 					// A failed read is retried after msAttemptSleep until the attempt counter,
-					// shared with Save, reaches zero.
+					// shared with Save and restored by each success, reaches zero.
 					if (cntAttempt == 0)
 					{
 						cntAttempt =15;
@@ -125,6 +129,8 @@ namespace solneVo
 						cntAttempt--;
 						Thread.Sleep(msAttemptSleep);
 						Load();
+						// The retry that succeeded has raised Reload already.
+						return;
 					}
 				}
 				OnReload(this, new EventArgs());
@@ -138,12 +144,13 @@ namespace solneVo
 				if (AllowSave)
 					lock(saveLock)
 					{
-						// saveLock orders saves within this process; WaitForAccess waits out other
-						// processes before and after the write.
+						// saveLock orders saves and loads within this process; WaitForAccess waits
+						// out other processes before and after the write.
 						WaitForAccess(FileName, FileAccess.ReadWrite);
 						Write();
 						WaitForAccess(FileName, FileAccess.ReadWrite);
 						needReload = false;
+						cntAttempt = 5;
 					}
 			}
 			catch (Exception e)
