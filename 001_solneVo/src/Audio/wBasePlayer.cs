@@ -72,7 +72,9 @@ namespace solneVo.Audio
 			{
 				ReleaseVolumeTimer();
 				AutoResetEvent a	= (AutoResetEvent)stateInfo;
-				a.Set();
+				// Dispose may have closed the event while this tick ran; nothing waits on it then.
+				try { a.Set(); }
+				catch {}
 			}
 		}
 
