@@ -104,14 +104,24 @@ namespace solneVo.Audio
         /// </summary>
         private void thState()
         {
-            this.thTerminated = false;
-            while (!thTerminated && thPoll == System.Threading.Thread.CurrentThread)
+            try
             {
-                if (this.oldOpenState != this.OpenState)
-                    comOpenStateChange(this.OpenState);
-                if (this.oldPlayState != this.PlayState)
-                    comPlayStateChange(this.PlayState);
-                System.Threading.Thread.Sleep(50);
+                this.thTerminated = false;
+                while (!thTerminated && thPoll == System.Threading.Thread.CurrentThread)
+                {
+                    if (this.oldOpenState != this.OpenState)
+                        comOpenStateChange(this.OpenState);
+                    if (this.oldPlayState != this.PlayState)
+                        comPlayStateChange(this.PlayState);
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
+            catch (Exception ex)
+            {
+                // PlayState throws once Dispose has released the player during a pass; stop has
+                // set thTerminated then, so this only ends the loop. Other failures are reported.
+                if (!thTerminated)
+                    this.OnError(ex);
             }
         }
         private void comOpenStateChange(global::WMPLib.WMPOpenState newOpenState)
@@ -514,6 +524,9 @@ namespace solneVo.Audio
                 if (com != null)
                 {
                     System.Threading.Thread th = thPoll = new System.Threading.Thread(thState);
+                    // After a track ends the loop goes on until stop, so it must not keep the
+                    // process alive.
+                    th.IsBackground = true;
                     th.Start();
                     th = new System.Threading.Thread(thPlayPos);
                     this.com.play();
