@@ -70,18 +70,20 @@ namespace DRADELOR
 			{
 				if (interval != value)
 				{
-					if (Enabled)
+					// The same lock as Enabled, taken before Enabled is read, so no other change
+					// of Interval or Enabled comes between the check and the restart.
+					lock (this)
 					{
-						lock (new object())
+						if (Enabled)
 						{
 							Enabled = false;
 							interval = value;
 							Enabled = true;
 						}
-					}
-					else
-					{
-						interval = value;
+						else
+						{
+							interval = value;
+						}
 					}
 				}
 			}
@@ -89,9 +91,10 @@ namespace DRADELOR
 
 		protected virtual void OnTickTimer()
 		{
-			if (tickTimer != null)
+			EventHandler handler = tickTimer;
+			if (handler != null)
 			{
-				tickTimer(this, new EventArgs());
+				handler(this, new EventArgs());
 			}
 		}
 
@@ -105,7 +108,7 @@ namespace DRADELOR
 			{
 				if (enabled != value)
 				{
-					lock (new object())
+					lock (this)
 					{
 						ReleaseTimerTick();
 						enabled = value;
