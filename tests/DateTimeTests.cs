@@ -126,6 +126,15 @@ namespace Tests
             Assert.Equal(2, drops);
             Assert.Equal(2, closes);
             Assert.Equal(3, changes);
+
+            // The lower half of a sixth-row cell picks that day: May 2026's last row holds the 31st.
+            d.Value = new DateTime(2026, 5, 10);
+            Tap(d, new Point(150, 20));
+            Point low = Cell(calendar, 5, 0), next = Cell(calendar, 6, 0);
+            low.Y += (next.Y - low.Y) * 2 / 5;
+            Tap(calendar, low);
+            Assert.Equal(new DateTime(2026, 5, 31), d.Value);
+            Assert.Null(Calendar);
         }
 
         [Fact]
@@ -152,6 +161,13 @@ namespace Tests
             Key(d, Keys.Down, Keys.Down);
             Type(d, "2025");
             Assert.Equal(new DateTime(2025, 4, 12), d.Value);
+            // So do the day's digits after a pick in the calendar.
+            Key(d, Keys.Down);
+            Type(d, "1\r");
+            Key(Calendar, Keys.Right);
+            Type(Calendar, "\r");
+            Type(d, "5");
+            Assert.Equal(new DateTime(2025, 4, 5), d.Value);
 
             var t = new wTimeControl { Value = new DateTime(2024, 4, 15, 9, 5, 7) };
             t.SetBounds(5, 55, 300, 40);
@@ -172,6 +188,11 @@ namespace Tests
             Assert.Equal(1, d.Value.Day);
             Type(d, "\b05");
             Assert.Equal(5, d.Value.Day);
+            // On the 31st, a month of fewer days takes its last day.
+            d.Value = new DateTime(2024, 1, 31);
+            Key(d, Keys.Down);
+            Type(d, "2");
+            Assert.Equal(new DateTime(2024, 2, 29), d.Value);
             // A step past the last date is ignored.
             d.Value = DateTime.MaxValue.Date;
             Key(d, Keys.Right);

@@ -175,6 +175,8 @@ namespace solneVo.Controls
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
+			// Digits typed after the calendar start afresh.
+			lastVal = 0;
 			// The calendar is hosted on the top-level form, so without one nothing opens.
 			if (this.TopLevelControl == null)
 			{
@@ -322,7 +324,8 @@ namespace solneVo.Controls
 		{
 			// Zero is skipped so a leading 0 can be typed: 0 then 5 gives day 5. In April, typing
 			// 3 then 1 gives 31, which throws, so the day becomes 1. A year passes through 2, 20,
-			// 202 and 2024 while being typed.
+			// 202 and 2024 while being typed. A new month or year clamps the day to its month's
+			// end, as AddMonths does: 31 January with month 2 gives the last day of February.
 			if (val == 0)
 			{
 				return;
@@ -333,10 +336,10 @@ namespace solneVo.Controls
 					this.Value = new System.DateTime(this.Value.Year, this.Value.Month, val, this.Value.Hour, this.Value.Minute, this.Value.Second);
 					break;
 				case 1:
-					this.Value = new System.DateTime(this.Value.Year, val, this.Value.Day, this.Value.Hour, this.Value.Minute, this.Value.Second);
+					this.Value = new System.DateTime(this.Value.Year, val, Math.Min(this.Value.Day, DateTime.DaysInMonth(this.Value.Year, val)), this.Value.Hour, this.Value.Minute, this.Value.Second);
 					break;
 				case 2:
-					this.Value = new System.DateTime(val, this.Value.Month, this.Value.Day, this.Value.Hour, this.Value.Minute, this.Value.Second);
+					this.Value = new System.DateTime(val, this.Value.Month, Math.Min(this.Value.Day, DateTime.DaysInMonth(val, this.Value.Month)), this.Value.Hour, this.Value.Minute, this.Value.Second);
 					break;
 			}
 		}

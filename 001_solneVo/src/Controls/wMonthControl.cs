@@ -68,6 +68,7 @@ namespace solneVo.Controls
         private wDateControl m_owner;
         private DateTime m_firstDate;
         private bool m_captureMouse;
+        private int m_labelTop = int.MaxValue;
 
         private Rectangle m_rcMonth = Rectangle.Empty;
         private Rectangle m_rcYear = Rectangle.Empty;
@@ -77,6 +78,15 @@ namespace solneVo.Controls
         public wMonthControl(wDateControl dtp)
         {
             InitializeComponent(dtp);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (m_font != null) m_font.Dispose();
+            if (m_brush != null) m_brush.Dispose();
+            if (m_brushSelBack != null) m_brushSelBack.Dispose();
+            if (m_penFrame != null) m_penFrame.Dispose();
         }
 
         /// <summary>
@@ -299,6 +309,9 @@ namespace solneVo.Controls
             string s = string.Format("{0}", m_today.ToString("d. MMMM yyyy")); 
 
             m_brush.Color = this.ForeColor;
+            // Taps from the label's top down pick today. BottomLabelsPosY lies inside the grid's
+            // last row, so it cannot mark the label.
+            m_labelTop = this.ClientRectangle.Height + GDI.GetDpiY(3) - g.MeasureString(s, this.Font).ToSize().Height;
             g.DrawString(s, this.ClientRectangle, this.Font, this.ForeColor, StringAlignment.Center, StringAlignment.Far, 0, GDI.GetDpiY(3));
         }
 
@@ -319,7 +332,7 @@ namespace solneVo.Controls
             {
                 UpdateCurSel(m_curSel.AddMonths(1));
             }
-            else if (e.Y >= Const.BottomLabelsPosY)
+            else if (e.Y >= m_labelTop)
             {
                 UpdateCurSel(m_today);
                 m_owner.Value = this.Value;

@@ -365,7 +365,7 @@ namespace solneVo.Controls
 
 		/// <summary>
 		/// The DateTime constructor throws for an hour above 23 or a minute or second above 59, and
-		/// OnKeyPress relies on that. Other positions do nothing.
+		/// OnKeyPress relies on that. Other positions, and the AM/PM part of Short, do nothing.
 		/// </summary>
 		private void SetTime(int val)
 		{
@@ -378,7 +378,8 @@ namespace solneVo.Controls
 					this.Value = new System.DateTime(this.Value.Year, this.Value.Month, this.Value.Day, this.Value.Hour, val, this.Value.Second);
 					break;
 				case 2:
-					this.Value = new System.DateTime(this.Value.Year, this.Value.Month, this.Value.Day, this.Value.Hour, this.Value.Minute, val);
+					if (this.m_format != DatePickerFormat.Short)
+						this.Value = new System.DateTime(this.Value.Year, this.Value.Month, this.Value.Day, this.Value.Hour, this.Value.Minute, val);
 					break;
 			}
 		}
