@@ -270,6 +270,40 @@ namespace Tests
         }
 
         [Fact]
+        public void ValueControlStartsAfreshAfterAClearedDigitAndSelectsOnALongTap()
+        {
+            var vc = new wValueControl { Bounds = new Rectangle(0, 0, 240, 40), MinValue = 1, MaxValue = 500, Value = 5 };
+            int selects = 0;
+            vc.ItemSelect += (s, e) => selects++;
+            using (Ui.Show(vc))
+            {
+                Ui.Key(vc, Keys.Back);
+                Ui.Key(vc, Keys.D3);
+                Assert.Equal(3, vc.Value);
+                // A still press in the middle, held past the double-click time, selects.
+                Ui.Msg(vc, 0x201, 1, 120, 20);
+                Ui.Pump(SystemInformation.DoubleClickTime + 200);
+                Ui.Msg(vc, 0x202, 0, 120, 20);
+                Assert.Equal(1, selects);
+            }
+        }
+
+        [Fact]
+        public void ArrowStepsGoOnAfterAHandlerFails()
+        {
+            var vc = new wValueControl { Bounds = new Rectangle(0, 0, 240, 40), MaxValue = 10, Value = 5 };
+            int calls = 0;
+            vc.RightKey += (s, e) => { if (++calls == 1) throw new InvalidOperationException(); };
+            using (Ui.Show(vc))
+            {
+                Ui.Key(vc, Keys.Right);
+                Ui.Key(vc, Keys.Right);
+                Assert.Equal(2, calls);
+                Assert.Equal(7, vc.Value);
+            }
+        }
+
+        [Fact]
         public void FormDragsRaiseTouchFlowAndArrowKeys()
         {
             using (var form = new RotatingForm())

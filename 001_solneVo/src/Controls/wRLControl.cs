@@ -59,13 +59,14 @@ namespace solneVo.Controls
 			}
 			int cBtnHeight = base.cBtnHeight;
 			mBrush.Color = (Enabled ? ForeColor : SystemColors.GrayText);
-			// The text fills the space between the two arrow zones. Example: width 200, cBtnHeight
-			// 40 gives x 42, width 116.
-			GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.Solid, FillDirection.LeftToRight, false);
+			StringAlignment align = (textAlign == HorizontalAlignment.Left) ? StringAlignment.Near : ((textAlign == HorizontalAlignment.Right) ? StringAlignment.Far : StringAlignment.Center);
+			// The text fills the space between the two arrow zones, placed by TextAlign. Example:
+			// width 200, cBtnHeight 40 gives x 42, width 116.
+			GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, align, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.Solid, FillDirection.LeftToRight, false);
 			// A startPos of -1 suppresses the focus highlight.
 			if (Focused && Enabled && startPos > -1)
 			{
-				GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, StringAlignment.Center, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.GradientLabel, FillDirection.TopToBottom, false);
+				GraphicsEx.DrawLabel(g, Text, 0, 0, Font, mBrush.Color, BackColor, align, StringAlignment.Center, cBtnHeight + 2, 2, base.Width - 2 * cBtnHeight - 4, base.Height - 4, 0, ColorTranslator.ControlFaceColor, FillTypeEnum.GradientLabel, FillDirection.TopToBottom, false);
 			}
 			wControls.DrawRightRLButton(g, this);
 		}
@@ -229,7 +230,8 @@ namespace solneVo.Controls
 					lkSemafor = true;
 					// Invoke blocks until the handler returns on the UI thread, so repeats are
 					// paced by the handler. lkSemafor drops calls that arrive while one is
-					// running.
+					// running. A failing handler or Invoke (the control disposed) is dropped and
+					// ends any repeat.
 					Invoke((EventHandler)delegate
 					{
 						leftKeyHandler(sender, e);
@@ -239,6 +241,8 @@ namespace solneVo.Controls
 			}
 			catch
 			{
+				lkSemafor = false;
+				rlkFinished = true;
 			}
 		}
 
@@ -270,14 +274,22 @@ namespace solneVo.Controls
 
 		protected void OnRightKey(object sender, EventArgs e)
 		{
-			if (rightKeyHandler != null && !rkSemafor)
+			try
 			{
-				rkSemafor = true;
-				Invoke((EventHandler)delegate
+				if (rightKeyHandler != null && !rkSemafor)
 				{
-					rightKeyHandler(sender, e);
-				});
+					rkSemafor = true;
+					Invoke((EventHandler)delegate
+					{
+						rightKeyHandler(sender, e);
+					});
+					rkSemafor = false;
+				}
+			}
+			catch
+			{
 				rkSemafor = false;
+				rlkFinished = true;
 			}
 		}
 

@@ -76,7 +76,7 @@ namespace solneVo.Controls
                 GraphicsEx.DrawLine(g, Color.WhiteSmoke, 1, half + 1, 1, half + 1, this.Height - 2);
             }
             // draw
-            Color br = this.Focused ? ColorTranslator.BrightColor(SystemColors.ScrollBar, -70) : SystemColors.ScrollBar;
+            Color br = this.Focused ? ColorTranslator.BrightColor(GradientColor, -70) : GradientColor;
             GraphicsEx.GradientTwoLines(g, rt, br, FillDirection.TopToBottom);
             // caption
             if (ShowValue == SliderShowValueEnum.Alway || (Focused && ShowValue == SliderShowValueEnum.OnlyFocused))

@@ -42,8 +42,9 @@ namespace solneVo.Controls
         // Methods
 		private void RecalcTouchFlowStep()
 		{
-            // Example: width 200 with a range of 0..100 gives 100.
-            mTouchFlowStepX = Convert.ToInt32(this.Width - (maxValue - minValue));
+            // Example: width 200 with a range of 0..100 gives 100. A range as wide as the control
+            // or wider gives 1, so a still tap stays a tap.
+            mTouchFlowStepX = Math.Max(Convert.ToInt32(this.Width - (maxValue - minValue)), 1);
 		}
 
         private void ValueControlRightKey(object sender, EventArgs e)
@@ -190,14 +191,15 @@ namespace solneVo.Controls
                         value = e.KeyValue - 96;
                     }
                     // Zero resets the value instead of appending. Other digits append: 4 then 2
-                    // gives 42.
+                    // gives 42; after the entry was cleared they start a new value. Past MaxValue
+                    // the value stays at MaxValue.
                     if (value == 0)
                     {
                         Value = value;
                     }
                     else
                     {
-                        Value = this.mValue * 10 + value;
+                        Value = (int)Math.Min((flValueNone ? 0 : this.mValue) * 10L + value, maxValue);
                     }
                 }
                 if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.Back)
