@@ -304,6 +304,39 @@ namespace Tests
         }
 
         [Fact]
+        public void ListBoxFlicksFromWhereItIsAndTapsHitTheirRows()
+        {
+            var list = new wListBox { Bounds = new Rectangle(0, 0, 150, 4 * GDI.ItemHeight) };
+            int activated = 0;
+            list.ItemActivate += (s, e) => activated++;
+            using (Ui.Show(list))
+            {
+                // Four rows fit: a flick up scrolls nothing, and a tap still hits the row under it.
+                list.AddRange(new List<string> { "a", "b", "c", "d" });
+                Ui.Drag(list, 10, 60, 10, 20);
+                Ui.Pump(100);
+                Ui.Tap(list, 10, GDI.ItemHeight + 5);
+                Assert.Equal(1, list.SelectedIndex);
+                // With nothing selected, a tap below the rows activates nothing, and a removal
+                // leaves nothing selected.
+                list.RemoveAt(3);
+                list.SelectedIndex = -1;
+                Ui.Tap(list, 10, 3 * GDI.ItemHeight + 5);
+                Assert.Equal(0, activated);
+                list.SelectedIndex = -1;
+                list.RemoveAt(2);
+                Assert.Equal("", list.Text);
+                // Scrolled to the end by a key, a flick down moves a few rows from there.
+                for (int i = 0; i < 20; i++)
+                    list.Add("Row " + i);
+                Ui.Drag(list, 10, 5, 10, 40);
+                Ui.Pump(200);
+                Ui.Tap(list, 10, 5);
+                Assert.InRange(list.SelectedIndex, 14, 17);
+            }
+        }
+
+        [Fact]
         public void FormDragsRaiseTouchFlowAndArrowKeys()
         {
             using (var form = new RotatingForm())

@@ -156,8 +156,8 @@ namespace solneVo.Controls
                 return vScrollValue;
             }
             // While the list overflows, the value is clamped to 0..Count - ViewableItemCount.
-            // Example: 20 items with 8 viewable allows 0..12. Otherwise only the floor of 0
-            // applies. Hitting either bound zeroes scrollStep, which ends a running flick.
+            // Example: 20 items with 8 viewable allows 0..12. Otherwise every row is shown and
+            // the value stays 0. Hitting a bound zeroes scrollStep, which ends a running flick.
             set
             {
                 if (listItems.Count > ViewableItemCount)
@@ -176,7 +176,7 @@ namespace solneVo.Controls
                 }
                 else
                 {
-                    if (value < 0)
+                    if (value != 0)
                     {
                         vScrollValue = 0;
                         scrollStep = 0;
@@ -359,7 +359,7 @@ namespace solneVo.Controls
                 int oldSelIndex = selIndex;
                 SelectedIndex = VScrollValue + (e.Y - top) / ItemHeight;
                 if (listItems.Count == 0) return;
-                if (oldSelIndex == SelectedIndex && itemActivate != null)
+                if (oldSelIndex == SelectedIndex && oldSelIndex != -1 && itemActivate != null)
                 {
                     itemActivate(this, e);
                 }
@@ -420,7 +420,8 @@ namespace solneVo.Controls
         /// <summary>
         /// Each repeated flick in the same direction adds 0.25 rows per step. Steps go 1, 1.25,
         /// 1.5, 1.75, then 2, so the truncated speed first rises on the fifth flick. An Up gesture
-        /// moves toward higher indexes. thScrollValue is the target that ThreadScroll runs toward.
+        /// moves toward higher indexes. thScrollValue is the target that ThreadScroll runs toward;
+        /// a new flick starts it from the current position.
         /// </summary>
         protected override void OnTouchFlow(TouchFlowEventArgs e)
         {
@@ -430,6 +431,7 @@ namespace solneVo.Controls
                     {
                         if (scrollStep == 0)
                         {
+                            thScrollValue = VScrollValue;
                             scrollStep = 1;
                         }
                         else scrollStep += (float)0.25;
@@ -440,6 +442,7 @@ namespace solneVo.Controls
                     {
                         if (scrollStep == 0)
                         {
+                            thScrollValue = VScrollValue;
                             scrollStep = -1;
                         }
                         else scrollStep -= (float)0.25;
@@ -752,10 +755,10 @@ namespace solneVo.Controls
             }
             set
             {
-                // A value at or past Count clears the selection and repaints. A change stops any
-                // flick, scrolls the item into view, and raises SelectedIndexChanged with the old
-                // index. Setting the same value does nothing.
-                if (listItems.Count > value)
+                // A value at or past Count, or below -1, clears the selection and repaints. A
+                // change stops any flick, scrolls the item into view, and raises
+                // SelectedIndexChanged with the old index. Setting the same value does nothing.
+                if (listItems.Count > value && value >= -1)
                 {
                     if (selIndex != value)
                     {
