@@ -478,7 +478,7 @@ namespace solneVo.Controls
 
             if (listItems.Count == 0)
             {
-                GraphicsEx.DrawString(g, EmptyListText, Bounds, Font, Color.Silver, StringAlignment.Center, StringAlignment.Center, 0, 0); 
+                GraphicsEx.DrawString(g, EmptyListText, ClientRectangle, Font, Color.Silver, StringAlignment.Center, StringAlignment.Center, 0, 0); 
                 return;
             }
 
@@ -718,8 +718,9 @@ namespace solneVo.Controls
         {
             foreach (string str in Items) listItems.Add(new ListBoxItem(str));
             // Selects the first item. If the list is still empty, this clears the selection
-            // instead.
+            // instead. The repaint shows the new items when item 0 was already selected.
             SelectedIndex = 0;
+            Invalidate();
         }
 
         /// <summary>
