@@ -30,7 +30,7 @@ namespace solneVo.Controls
 
             int HSLlight = -15;
             Color BkColor = solneVo.Drawing.ColorTranslator.BackColor;
-            if (BkColor.R < HSLlight && BkColor.G < HSLlight && BkColor.B < HSLlight) HSLlight *= -1;
+            if (BkColor.R < -HSLlight && BkColor.G < -HSLlight && BkColor.B < -HSLlight) HSLlight *= -1;
             highlight = solneVo.Drawing.ColorTranslator.BrightColor(BkColor, HSLlight);            
         }
 
