@@ -176,6 +176,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ComboBoxSelectionFollowsItsItemWhenTheListIsReplaced()
+        {
+            var cb = new wComboBox { Bounds = new System.Drawing.Rectangle(0, 0, 200, 30), Access = wControlAccess.FullControl };
+            cb.AddStringItems(new List<string> { "a", "b", "c", "d" });
+            using (Ui.Show(cb))
+            {
+                cb.SelectedIndex = 3;
+                // The dialog removes "a" and "b" and closes with nothing picked: "d" stays chosen.
+                Ui.Answer<wListBoxDialog>(
+                    f => { f.MainCtrl.SelectedIndex = 0; Popup(f, '3'); },
+                    f => Popup(f, '3'),
+                    f => { f.MainCtrl.SelectedIndex = -1; f.Menu.MenuItems[0].PerformClick(); });
+                Ui.Char(cb, '\r');
+                Assert.Equal(new object[] { "c", "d" }, cb.Items);
+                Assert.Equal(1, cb.SelectedIndex);
+                Assert.Equal("d", cb.Text);
+                // Lines sorts its items; the selection moves with "d".
+                cb.Lines = "x,d";
+                Assert.Equal(0, cb.SelectedIndex);
+                Assert.Equal("d", cb.Text);
+            }
+        }
+
+        [Fact]
         public void ListDialogFromAFileKeepsToItsAccess()
         {
             string file = Path.Combine(dir, "lines.txt");

@@ -75,6 +75,12 @@ namespace solneVo.Controls
                 {
                     Select(Items[index].ToString());
                 }
+                else
+                {
+                    // Nothing picked: the selection follows its item in the list as edited, and
+                    // ends if the item was removed.
+                    selIndex = IndexOf(base.Text);
+                }
                 this.Focus();
             }
         }
@@ -142,8 +148,8 @@ namespace solneVo.Controls
             set
             {
                 // Ignores the current index, empty lists and out-of-range values, so -1 can never
-                // be set here. Only Clear resets it. The event therefore fires only on a real
-                // change, and it carries the old index.
+                // be set here. Clear resets it, as does a replaced list that lacks the item. The
+                // event therefore fires only on a real change, and it carries the old index.
                 if(selIndex != value && Items != null && Items.Count > 0 && value < Items.Count && value > -1)
                 {
                     int oldIndex = selIndex;
@@ -276,7 +282,8 @@ namespace solneVo.Controls
             set
             {
                 // A value with no comma, including an empty one, leaves Items untouched. Otherwise
-                // the items are replaced and then sorted, and selIndex is left as it was.
+                // the items are replaced and then sorted, and the selection follows its item, or
+                // ends when the new list lacks it.
                 if (value.IndexOf(",") != -1)
                 {
                     string[] lines = value.Split(',');
@@ -286,6 +293,7 @@ namespace solneVo.Controls
                         Items.Add(lines[i]);
                     }
                     Items.Sort();
+                    selIndex = IndexOf(base.Text);
                 }
             }
         }
