@@ -74,6 +74,12 @@ namespace Tests
                 lb.UpDirectory();
                 Assert.Equal(dir + Path.DirectorySeparatorChar, lb.CurrentDirectory);
                 Assert.Equal(4, lb.Count);
+                // Up from the root shows the root entry, and Up again stays there.
+                lb.CurrentDirectory = Path.DirectorySeparatorChar.ToString();
+                lb.UpDirectory();
+                lb.UpDirectory();
+                Assert.Equal("", lb.CurrentDirectory);
+                Assert.Equal(new[] { @"\" }, Rows(lb));
             }
         }
 

@@ -268,8 +268,9 @@ namespace solneVo.Controls
 		{
 			// Cuts after the last separator before the final character: "\Temp\Docs" gives
 			// "\Temp\", "\Temp\" gives "\", and "\" gives "", which RefreshList shows as the root
-			// entry.
-			currentDirectory=(currentDirectory.Substring(0,currentDirectory.Substring(0, currentDirectory.Length-1).LastIndexOf(Path.DirectorySeparatorChar)+1));
+			// entry. Up from "" stays there.
+			if (currentDirectory != "")
+				currentDirectory=(currentDirectory.Substring(0,currentDirectory.Substring(0, currentDirectory.Length-1).LastIndexOf(Path.DirectorySeparatorChar)+1));
 			RefreshList();
 		}
 
