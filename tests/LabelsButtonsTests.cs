@@ -337,6 +337,36 @@ namespace Tests
         }
 
         [Fact]
+        public void SoftKeyMenuKeepsTheFormScrollingAndGoesBackOnZero()
+        {
+            var sub = new MenuItem("Sub", new[] { new MenuItem("One"), new MenuItem("Two") });
+            int clicks = 0;
+            foreach (MenuItem mi in sub.MenuItems)
+                mi.Click += (s, e) => clicks++;
+            using (wForm form = Ui.Show())
+            {
+                form.Menu = new MainMenu(new[] { new MenuItem("Play"), new MenuItem("Menu", new[] { new MenuItem("First"), sub }) });
+                var menu = new wMenu { Parent = form };
+                menu.SetActive(true);
+                form.AutoScroll = true;
+                // The left soft key stands for an item without subitems: no popup, and the form
+                // still scrolls.
+                form.Menu.MenuItems[0].PerformClick();
+                Assert.True(form.AutoScroll);
+                // '0' in a submenu is its back row: nothing runs and the top popup is left.
+                form.Menu.MenuItems[1].PerformClick();
+                Ui.Pump(50);
+                Ui.Char(form.Controls.OfType<wPopupMenu>().Single(), '2');
+                Ui.Pump(50);
+                Ui.Char(form.Controls.OfType<wPopupMenu>().First(), '0');
+                Ui.Pump(50);
+                Assert.Equal(0, clicks);
+                Assert.Single(form.Controls.OfType<wPopupMenu>());
+                menu.HideTopMenu();
+            }
+        }
+
+        [Fact]
         public void FormDragsRaiseTouchFlowAndArrowKeys()
         {
             using (var form = new RotatingForm())

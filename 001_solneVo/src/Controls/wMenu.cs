@@ -195,8 +195,8 @@ namespace solneVo.Controls
             {
                 #region Droid
                 // Auto-scroll stays off while a popup is open and is turned back on in
-                // HideTopMenu.
-                this.Parent.AutoScroll = false;
+                // HideTopMenu. An item without subitems opens no popup and leaves it on.
+                if (menuItems.MenuItems.Count > 0) this.Parent.AutoScroll = false;
                 #endregion
                 if (this.topMenu == null && menuItems.MenuItems.Count > 0)
                 {
@@ -445,12 +445,12 @@ namespace solneVo.Controls
             {
                 if (e.KeyChar >= '0' && e.KeyChar <= '9')
                 {
-                    // '1' to '9' pick rows 0 to 8. '0' gives -1, which becomes Count - 1, the last
-                    // menu item.
+                    // '1' to '9' pick rows 0 to 8. '0' gives -1, which becomes the row labelled 0:
+                    // the last item, or a submenu's "<<<" row.
                     int idx = e.KeyChar - '1';
                     if (idx == -1)
                     {
-                        idx = this.popupMenu.MenuItems.Count - 1;
+                        idx = this.LastItemIndex;
                     }
                     // Casting the char gives Keys.D0 to Keys.D9, whose values equal the digit
                     // characters. IsNumericKey therefore accepts them, and a submenu opens or the
@@ -460,12 +460,12 @@ namespace solneVo.Controls
                 }
                 else if (e.KeyChar >= '`' && e.KeyChar <= 'i')
                 {
-                    // 'a' to 'i' pick rows 0 to 8. '`' gives -1 and maps to the last menu item, as
+                    // 'a' to 'i' pick rows 0 to 8. '`' gives -1 and maps to the row labelled 0, as
                     // '0' does.
                     int idx = e.KeyChar - 'a';
                     if (idx == -1)
                     {
-                        idx = this.popupMenu.MenuItems.Count - 1;
+                        idx = this.LastItemIndex;
                     }
                     // The characters '`' to 'i' share their values with Keys.NumPad0 to
                     // Keys.NumPad9, so these letters also pass IsNumericKey.
