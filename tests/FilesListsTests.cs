@@ -210,11 +210,12 @@ namespace Tests
         {
             string file = Path.Combine(dir, "lines.txt");
             File.WriteAllLines(file, new[] { "a", "b" });
-            // Change: New and Remove stay shut, Edit works, and Done writes the file.
+            // Change: New and Remove stay shut (picking them leaves the menu open until Escape),
+            // Edit works, and Done writes the file.
             Ui.Answer<wListBoxDialog>(
                 f => Popup(f, '1'),
-                f => Popup(f, '3'),
-                f => { Popup(f, '2'); Commit(f, "A"); },
+                f => Ui.Char(f.Controls.OfType<wPopupMenu>().Last(), '3'),
+                f => { Ui.Char(f.Controls.OfType<wPopupMenu>().Last(), (char)27); Popup(f, '2'); Commit(f, "A"); },
                 f => f.Menu.MenuItems[0].PerformClick());
             Assert.Equal(DialogResult.OK, wListBoxDialog.ShowDlg(file, "Lines", wControlAccess.Change));
             Assert.Equal(new[] { "A", "b" }, File.ReadAllLines(file));

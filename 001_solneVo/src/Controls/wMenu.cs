@@ -837,7 +837,7 @@ namespace solneVo.Controls
                         return;
                     }
                 }
-                else // end of submenu
+                else if (mis == null || KeyCode == Keys.Left) // end of submenu; a disabled item does nothing
                 {
                     if (this.parentMenu == null)
                     {
@@ -886,7 +886,7 @@ namespace solneVo.Controls
 
         /// <summary>
         /// Counts rows up from the bottom edge. With Height 294, osy 2 and itemHeight 58 there are
-        /// 5 rows, and y 100 gives 4 - 192 / 58 = 1.
+        /// 5 rows, and y 100 gives 4 - 191 / 58 = 1. A row's top pixel belongs to that row.
         /// </summary>
         private int GetItemAtPos(int y)
         {
@@ -899,7 +899,7 @@ namespace solneVo.Controls
             {
                 return iCount - 1;
             }
-            int resItem = iCount - 1 - (Height - osy - y) / itemHeight;
+            int resItem = iCount - 1 - (Height - osy - y - 1) / itemHeight;
             return resItem;
         }
 
