@@ -213,11 +213,14 @@ namespace Tests
         [Fact]
         public void StackPanelLaysOutItsControlsInTabOrder()
         {
-            var panel = new wStackPanel { Bounds = new Rectangle(0, 0, 100, 40), Orientation = OrientationEnum.Horizontal };
+            var panel = new wStackPanel { Orientation = OrientationEnum.Horizontal };
             Control[] c = Enumerable.Range(0, 3).Select(i => new wButton { TabIndex = 2 - i, Height = 20 }).ToArray();
             panel.Controls.AddRange(c);
-            using (Ui.Show(panel))
+            // Sized before it has a parent, as designer code does.
+            panel.Size = new Size(100, 40);
+            using (wForm form = Ui.Show(panel))
             {
+                Assert.False(form.SuspendedLayout);
                 panel.Width = 200;
                 // Equal items of at most GDI.ItemHeight, 2 px apart, centred.
                 int size = Math.Min(64, GDI.ItemHeight), left = (200 - 3 * (size + 2)) / 2 + 1;

@@ -443,7 +443,15 @@ namespace solneVo
             public void ResumeLayout() {
                 try {
                     // Passing true makes pending layout run right away.
-                    base.ResumeLayout(true);
+                    ResumeLayout(true);
+                } catch (Exception e) {
+                    throw e;
+                }
+            }
+            public new void ResumeLayout(bool performLayout) {
+                try {
+                    base.ResumeLayout(performLayout);
+                    m_SuspendedLayout = false;
                 } catch (Exception e) {
                     throw e;
                 }

@@ -98,8 +98,9 @@ namespace solneVo.Controls
                     if (SuspendedLayout) return;
                     SuspendLayout();
 
-                    // The panel's visibility follows its parent's on every layout.
-                    Visible = ((Control)Parent).Visible;
+                    // The panel's visibility follows its parent's on every layout (once it has one).
+                    if (Parent != null)
+                        Visible = ((Control)Parent).Visible;
                     try
                     {
                         if (Orientation == OrientationEnum.Horizontal)
