@@ -202,10 +202,17 @@ namespace Tests
                     Ui.Msg(button, 0x202, 0, 10, 10);
                     Assert.Equal(Color.Red.ToArgb(), button.BufferImage.GetPixel(30, 20).ToArgb());
 
-                    // An image face on its own, behind a form.
+                    // An image face on its own, behind a form; then its SrcRect part (the blue
+                    // right half of a red/blue image) drawn at DstRect.
                     form.FaceStyleInterface = new fsImage { Image = back };
                     form.Refresh();
                     Assert.Equal(Color.Yellow.ToArgb(), form.BufferImage.GetPixel(5, 5).ToArgb());
+                    using (Graphics g = Graphics.FromImage(up))
+                        g.FillRectangle(Brushes.Blue, 8, 0, 8, 16);
+                    form.FaceStyleInterface = new fsImage { Image = up, SrcRect = new Rectangle(8, 0, 8, 16), DstRect = new Rectangle(20, 30, 8, 16) };
+                    form.Refresh();
+                    Assert.Equal(Color.Blue.ToArgb(), form.BufferImage.GetPixel(21, 31).ToArgb());
+                    Assert.NotEqual(Color.Red.ToArgb(), form.BufferImage.GetPixel(2, 2).ToArgb());
                 }
             }
         }

@@ -227,12 +227,12 @@ namespace solneVo.Controls
             try
             {
                 // When Reverse is set, AlphaBitmap is drawn instead of Image. A null bitmap draws
-                // nothing.
+                // nothing. The SrcRect part is drawn at DstRect, or centred in the control.
                 Bitmap bitmap = Reverse ? AlphaBitmap : image;
 
                 if (bitmap != null)
                 {
-                    GraphicsEx.DrawImage(g, bitmap, wControl.ClientRectangle, wControl.ClientRectangle, sizeMode, transparentColor);
+                    GraphicsEx.DrawImage(g, bitmap, sizeMode == ImageSizeMode.CenterImage ? wControl.ClientRectangle : dstRect, srcRect, sizeMode, transparentColor);
                 }
             }
             catch
