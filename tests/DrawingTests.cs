@@ -80,6 +80,24 @@ namespace Tests
         }
 
         [Fact]
+        public void SnapshotOfAControlAwayFromTheOriginShowsThatControl()
+        {
+            var panel = new System.Windows.Forms.Panel { Bounds = new Rectangle(60, 50, 40, 30), BackColor = Color.Lime };
+            using (var form = Ui.Show(panel))
+            {
+                form.TopMost = true;
+                Color seen = Color.Empty;
+                for (int i = 0; i < 50 && seen.ToArgb() != Color.Lime.ToArgb(); i++)
+                {
+                    Ui.Pump(40);
+                    using (Bitmap shot = GDI.Snapshot(panel))
+                        seen = shot.GetPixel(35, 25);
+                }
+                Assert.Equal(Color.Lime.ToArgb(), seen.ToArgb());
+            }
+        }
+
+        [Fact]
         public void Fixed3DBorderWithEdgeColours()
         {
             Color border = Color.FromArgb(100, 100, 100);

@@ -229,7 +229,6 @@ extern int GdiplusStartup(uintptr_t *token, const void *input, void *output);
 extern int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, void *scan0, GpImage **bitmap);
 extern int GdipGetImageGraphicsContext(GpImage *image, GpGraphics **graphics);
 extern int GdipCreateFromHDC(void *hdc, GpGraphics **graphics);
-extern int GdipReleaseDC(GpGraphics *graphics, void *hdc);
 extern int GdipDeleteGraphics(GpGraphics *graphics);
 extern int GdipDisposeImage(GpImage *image);
 extern int GdipDrawImageRectI(GpGraphics *graphics, GpImage *image, int x, int y, int width, int height);
@@ -361,10 +360,8 @@ static struct dc *dc_find_locked(void *hdc)
 }
 
 /* Copies the source DC's window as the X server shows it (what is on the screen there,
- * windows above it included) into the destination DC. Only SRCCOPY.
- * An HDC that Graphics.GetHdc() gave leaves its Graphics busy, and Mono's Graphics.Dispose,
- * unlike .NET's, does not release it but fails; so both DCs are handed back to their Graphics
- * here, as the callers' Dispose does on Windows. */
+ * windows above it included) into the destination DC. Only SRCCOPY. As on Windows, an HDC
+ * that Graphics.GetHdc() gave stays the caller's to hand back with Graphics.ReleaseHdc. */
 int BitBlt(void *hdcDest, int nXDest, int nYDest, int nWidth, int nHeight,
 	   void *hdcSrc, int nXSrc, int nYSrc, DWORD dwRop)
 {
@@ -438,8 +435,6 @@ int BitBlt(void *hdcDest, int nXDest, int nYDest, int nWidth, int nHeight,
 	} else
 		ok = 0;
 	free(pixels);
-	GdipReleaseDC(hdcDest, hdcDest);
-	GdipReleaseDC(hdcSrc, hdcSrc);
 	if (!ok)
 		errno = EIO;
 	return ok;

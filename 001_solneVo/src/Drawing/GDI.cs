@@ -184,11 +184,12 @@ namespace solneVo.Drawing
         }
 
         /// <summary>
-        /// Reading c.Handle creates the control's window if it does not exist yet.
+        /// Reading c.Handle creates the control's window if it does not exist yet. The window's own
+        /// DC starts at its client area, so the area is read from 0,0.
         /// </summary>
         public static Bitmap Snapshot(Control c)
         {
-            return GDI.Snapshot(c.Handle, c.Bounds);
+            return GDI.Snapshot(c.Handle, c.ClientRectangle);
         }
 
         /// <summary>
@@ -208,7 +209,13 @@ namespace solneVo.Drawing
                     {
                         using (Graphics graphics = Graphics.FromHdc(hdcSource))
                         using (Graphics graphics2 = Graphics.FromImage(bitmap))
-                            ApiGDI.BitBlt(graphics2.GetHdc(), 0, 0, Bounds.Width, Bounds.Height, graphics.GetHdc(), Bounds.Left, Bounds.Top, ApiGDI.SRCCOPY);
+                        {
+                            // Each HDC is handed back to its Graphics, which only then holds the copy.
+                            IntPtr hdcDest = graphics2.GetHdc(), hdcSrc = graphics.GetHdc();
+                            ApiGDI.BitBlt(hdcDest, 0, 0, Bounds.Width, Bounds.Height, hdcSrc, Bounds.Left, Bounds.Top, ApiGDI.SRCCOPY);
+                            graphics.ReleaseHdc(hdcSrc);
+                            graphics2.ReleaseHdc(hdcDest);
+                        }
                     }
                     finally
                     {
