@@ -244,6 +244,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TextBoxOpensItsFieldOnFocusAndRaisesGotFocus()
+        {
+            var box = new wTextBox { Bounds = new Rectangle(0, 40, 100, 24), Text = "abc" };
+            var other = new wButton { Bounds = new Rectangle(0, 0, 100, 30) };
+            int got = 0;
+            box.GotFocus += (s, e) => got++;
+            using (Ui.Show(other, box))
+            {
+                other.Focus();
+                box.Focus();
+                Ui.Pump(50);
+                Assert.Equal(1, got);
+                Assert.True(box.Focused);
+                Assert.Equal("abc", box.Controls.OfType<TextBox>().Single().Text);
+            }
+        }
+
+        [Fact]
         public void ListBoxSelectsWithKeysTapsAndDrags()
         {
             var list = new wListBox { Bounds = new Rectangle(0, 0, 150, 4 * GDI.ItemHeight) };

@@ -18,7 +18,7 @@ namespace solneVo.Controls
 
         ~wTextBox()
         {
-            Dispose();
+            Dispose(false);
         }
 
         /// <summary>
@@ -26,7 +26,8 @@ namespace solneVo.Controls
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            ReleaseMainControl();
+            if (disposing)
+                ReleaseMainControl();
             base.Dispose(disposing);
         }
 
@@ -141,11 +142,12 @@ namespace solneVo.Controls
         }
 
         /// <summary>
-        /// Focus on the owner only creates the field and passes focus into it. When a field already
-        /// exists, nothing happens here.
+        /// Focus on the owner raises GotFocus, then creates the field and passes focus into it. When
+        /// a field already exists, nothing more happens here.
         /// </summary>
         protected override void OnGotFocus(EventArgs e)
         {
+            base.OnGotFocus(e);
             if (m_TextBox == null)
             {
                 CreateMainControl();
