@@ -261,6 +261,23 @@ namespace Tests
             }
         }
 
+        class FinalizedBox : wTextBoxBtn
+        {
+            public static bool ManagedDisposal;
+            protected override void Dispose(bool disposing) { ManagedDisposal |= disposing; base.Dispose(disposing); }
+        }
+
+        static void Drop() { new FinalizedBox(); }
+
+        [Fact]
+        public void AnUndisposedControlIsFinalizedWithoutManagedDisposal()
+        {
+            // Made on another thread, so no stack here still holds it.
+            var t = new Thread(Drop); t.Start(); t.Join();
+            for (int i = 0; i < 3; i++) { GC.Collect(); GC.WaitForPendingFinalizers(); }
+            Assert.False(FinalizedBox.ManagedDisposal);
+        }
+
         [Fact]
         public void ListBoxSelectsWithKeysTapsAndDrags()
         {

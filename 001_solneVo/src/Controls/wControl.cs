@@ -62,9 +62,13 @@ namespace solneVo.Controls
 			ehInvokeRefresh = InvokeRefresh;
 		}
 
+		/// <summary>
+		/// Not disposing: on the finalizer thread the window and child controls belong to the UI
+		/// thread and may already be finalized.
+		/// </summary>
 		~wControl()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
 		/// <summary>

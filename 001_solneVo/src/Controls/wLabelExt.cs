@@ -16,13 +16,16 @@ namespace solneVo.Controls
         }
         ~wLabelExt()
         {
-            this.Dispose();
+            this.Dispose(false);
         }
         protected override void Dispose(bool disposing)
         {
             // The timer is stopped before it is disposed so no tick fires on a disposed control.
-            StopScroll();
-            lbTimer.Dispose();
+            if (disposing)
+            {
+                StopScroll();
+                lbTimer.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -23,12 +23,12 @@ namespace solneVo.Controls
 
         ~wTextBoxBtn()
         {
-            Dispose();
+            Dispose(false);
         }
 
         protected override void Dispose(bool disposing)
         {
-            if (mButton != null)
+            if (disposing && mButton != null)
             {
                 mButton.Dispose();
                 mButton = null;
