@@ -316,12 +316,11 @@ namespace solneVo.Drawing
                             {
                                 direction = Direction.UpLeft;
                             }
-                            // The Y check runs after the X check, so at a corner its result
-                            // replaces the X one. UpRight at the top-right corner becomes
-                            // DownRight.
+                            // The Y check turns only the vertical part, so at a corner both
+                            // turn. UpRight at the top-right corner becomes DownLeft.
                             if ((inRect.Y - step) < 0)
                             {
-                                direction = Direction.DownRight;
+                                direction = direction == Direction.UpLeft ? Direction.DownLeft : Direction.DownRight;
                             }
                             break;
                         case Direction.Right:
@@ -337,7 +336,7 @@ namespace solneVo.Drawing
                             }
                             if ((inRect.Y + step) > (srcSize.Height - inRect.Height))
                             {
-                                direction = Direction.UpRight;
+                                direction = direction == Direction.DownLeft ? Direction.UpLeft : Direction.UpRight;
                             }
                             break;
                         case Direction.Down:
@@ -353,7 +352,7 @@ namespace solneVo.Drawing
                             }
                             if ((inRect.Y + step) > (srcSize.Height - inRect.Height))
                             {
-                                direction = Direction.UpLeft;
+                                direction = direction == Direction.DownRight ? Direction.UpRight : Direction.UpLeft;
                             }
                             break;
                         case Direction.Left:
@@ -369,7 +368,7 @@ namespace solneVo.Drawing
                             }
                             if ((inRect.Y - step) < 0)
                             {
-                                direction = Direction.DownLeft;
+                                direction = direction == Direction.UpRight ? Direction.DownRight : Direction.DownLeft;
                             }
                             break;
                     }
