@@ -470,6 +470,15 @@ namespace solneVo
           if(components != null) {
             components.Dispose();
           }
+          if(bufferImage != null) {
+            bufferImage.Dispose();
+            bufferImage = null;
+          }
+          if(orientationWatcher != null) {
+            orientationWatcher.Changed -= OnOrientationChanged;
+            orientationWatcher.Dispose();
+            orientationWatcher = null;
+          }
         }
         base.Dispose(disposing);
       }

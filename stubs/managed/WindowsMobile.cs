@@ -25,7 +25,7 @@ namespace Microsoft.WindowsMobile.Status
     /// Watches one system property. This machine's display does not rotate, so Changed is never
     /// raised.
     /// </summary>
-    public class SystemState
+    public class SystemState : IDisposable
     {
         public SystemState(SystemProperty property)
         {
@@ -35,5 +35,12 @@ namespace Microsoft.WindowsMobile.Status
         public SystemProperty Property { get; private set; }
 
         public event ChangeEventHandler Changed;
+
+        /// <summary>
+        /// Ends the watch; there is no notification to unregister here.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }
