@@ -87,6 +87,11 @@ namespace solneVo.Controls
 				mBrush.Dispose();
 				mBrush = null;
 			}
+			if (bufferImage != null)
+			{
+				bufferImage.Dispose();
+				bufferImage = null;
+			}
 			disposed = true;
 		}
 
@@ -372,7 +377,8 @@ namespace solneVo.Controls
 				bool result = false;
 				if (ctrl != null)
 				{
-					result = IsSuspended(ctrl.Parent);
+					// A suspended wControl or wForm anywhere up the chain counts.
+					result = (ctrl is wControl && ((wControl)ctrl).m_SuspendedLayout) || (ctrl is wForm && ((wForm)ctrl).SuspendedLayout) || IsSuspended(ctrl.Parent);
 				}
 				return result;
 			}
