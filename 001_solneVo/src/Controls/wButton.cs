@@ -256,7 +256,10 @@ namespace solneVo.Controls
         }
         protected override void OnKeyDown(KeyEventArgs e)
         {
-            base.OnKeyDown(e);
+            // Return or Space that ends capture is kept from the button, whose key-up would click
+            // and so start capture again.
+            if (!this.pressed || (e.KeyCode != Keys.Return && e.KeyCode != Keys.Space))
+                base.OnKeyDown(e);
             if (this.pressed)
             {
                 this.pressed = false;
