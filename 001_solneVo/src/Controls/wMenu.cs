@@ -37,7 +37,7 @@ namespace solneVo.Controls
         }
         ~wMenu()
         {
-            this.Dispose(true);
+            this.Dispose(false);
         }
         protected override void Dispose(bool disposing)
         {
@@ -360,7 +360,7 @@ namespace solneVo.Controls
 
         ~wPopupMenu()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         private void InitializeComponent()
