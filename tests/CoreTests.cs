@@ -94,20 +94,12 @@ namespace Tests
             Assert.InRange(watch.ElapsedMilliseconds, 250, 3000);
         }
 
-        class TextFile : SafeFileEx
-        {
-            public string Text = "";
-            public TextFile(string fileName) : base(fileName) { }
-            protected override void Read() { Text = File.ReadAllText(FileName); }
-            protected override void Write() { File.WriteAllText(FileName, Text); }
-        }
-
         [Fact]
         public void SafeFileExReloadsWhenAnotherInstanceSaves()
         {
             string file = Path.Combine(Path.GetTempPath(), "coretests_" + Guid.NewGuid().ToString("N") + ".txt");
-            var reader = new TextFile(file);
-            var writer = new TextFile(file);
+            var reader = new FilesHelpersTests.SharedFile(file);
+            var writer = new FilesHelpersTests.SharedFile(file);
             try
             {
                 var reloaded = new ManualResetEvent(false);

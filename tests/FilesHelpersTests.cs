@@ -42,7 +42,7 @@ namespace Tests
             protected override void Write() { File.WriteAllText(FileName, Text); }
         }
 
-        class SharedFile : SafeFileEx
+        internal class SharedFile : SafeFileEx
         {
             public string Text = "";
             public SharedFile(string fileName) : base(fileName) { }

@@ -53,16 +53,15 @@ namespace DRADELOR
     public static void Refresh()
     {
       string[] list = Directory.GetFiles(PatternsDir, "*." + PatternExt);
+      Items.Clear();
       // With no pattern files, the default pattern exists only in memory until it is saved.
       if (list.Length == 0)
       {
         PatternItem item = new PatternItem(DefaultPatternName, true, true);
-        Items.Clear();
         Items.Add(item);
       }
       else
       {
-        Items.Clear();
         foreach (string f in list)
           Items.Add(new PatternItem(Path.GetFileNameWithoutExtension(f), false, false));
       }
