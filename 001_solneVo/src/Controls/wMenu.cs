@@ -403,7 +403,7 @@ namespace solneVo.Controls
 
         #region Animation
 
-        private int thStepCnt;
+        private int thStepCnt = 6;
         private int thStep;
         private void SetAlpha()
         {
