@@ -81,12 +81,11 @@ namespace DRADELOR.Rhythm
 
 		public void Dispose()
 		{
-			// Runs before the mixer is disposed, because GetTracks reads from it; a second call finds
-			// no mixer and has nothing to write.
-			if (Mixer != null) Write();
-
 			if (Mixer != null)
 			{
+				// Runs before the mixer is disposed, because GetTracks reads from it. A second call
+				// finds no mixer and writes nothing.
+				Write();
 				Mixer.Dispose();
 				Mixer = null;
 			}
