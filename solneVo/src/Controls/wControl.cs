@@ -160,15 +160,15 @@ namespace solneVo.Controls
 		{
 			get
 			{
-				int num = 0;
+				int count = 0;
 				foreach (Control control in base.Controls)
 				{
 					if (control.Enabled && control.TabStop)
 					{
-						num++;
+						count++;
 					}
 				}
-				return num;
+				return count;
 			}
 		}
 
@@ -291,15 +291,15 @@ namespace solneVo.Controls
 			}
 			if (Border.Mode != BorderMode.None)
 			{
-				Color[] c = null;
+				Color[] edgeColors = null;
 				Color borderColor = (Focused ? ColorTranslator.ForeColor : ColorTranslator.ControlFaceColor);
 				IwControl parent = Parent;
 				// Edge colors are sampled from the buffer behind this control at its Bounds. When
 				// the parent sits inside another container that is not the top-level control, the
 				// grandparent's buffer is used.
 				Bitmap bufImg = ((parent.Parent != null && (object)parent.Parent != parent.TopLevelControl) ? Parent.Parent.BufferImage : Parent.BufferImage);
-				c = BitmapEx.GetEdgeColors(bufImg, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
-				GraphicsEx.DrawRectangle(g, c, borderColor, 0, 0, Width, Height, BorderMode.FixedSingle, Border.Edge);
+				edgeColors = BitmapEx.GetEdgeColors(bufImg, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+				GraphicsEx.DrawRectangle(g, edgeColors, borderColor, 0, 0, Width, Height, BorderMode.FixedSingle, Border.Edge);
 			}
 		}
 
@@ -480,26 +480,26 @@ namespace solneVo.Controls
 
 		public bool SelectPrevControl()
 		{
-			Control control = (Control)Parent;
+			Control parent = (Control)Parent;
 			// At the first tab index, focus leaves this container for the previous stop in the
 			// grandparent. Otherwise it cycles inside the parent with wrap.
-			if (TabIndex <= 0 && control.Parent != null && control.Parent.SelectNextControl(control, forward: false, tabStopOnly: true, nested: false, wrap: true))
+			if (TabIndex <= 0 && parent.Parent != null && parent.Parent.SelectNextControl(parent, forward: false, tabStopOnly: true, nested: false, wrap: true))
 			{
 				return true;
 			}
-			return control.SelectNextControl(this, forward: false, tabStopOnly: true, nested: true, wrap: true);
+			return parent.SelectNextControl(this, forward: false, tabStopOnly: true, nested: true, wrap: true);
 		}
 
 		public bool SelectNextControl()
 		{
-			Control control = (Control)Parent;
+			Control parent = (Control)Parent;
 			// Mirror of SelectPrevControl; "last" means index FocusableCount - 1, counting only
 			// enabled tab stops.
-			if (TabIndex >= Parent.FocusableCount - 1 && control.Parent != null && control.Parent.SelectNextControl(control, forward: true, tabStopOnly: true, nested: false, wrap: true))
+			if (TabIndex >= Parent.FocusableCount - 1 && parent.Parent != null && parent.Parent.SelectNextControl(parent, forward: true, tabStopOnly: true, nested: false, wrap: true))
 			{
 				return true;
 			}
-			return control.SelectNextControl(this, forward: true, tabStopOnly: true, nested: true, wrap: true);
+			return parent.SelectNextControl(this, forward: true, tabStopOnly: true, nested: true, wrap: true);
 		}
 
 		void IwControl.Invalidate()
