@@ -11,8 +11,8 @@ namespace solneVo.Controls
         // Mono names the window it creates after Text and throws on null, so a control shown
         // before its Text is set hung the form: the text starts empty.
         protected string text = "";
-        private StringAlignment bl;
-        private StringAlignment bm;        
+        private StringAlignment textAlignment;
+        private StringAlignment lineAlignment;        
         protected Point difXY = new Point(0,0);
         private Point textShift = new Point(0, 0);
         #endregion
@@ -33,14 +33,14 @@ namespace solneVo.Controls
         #region ОБЩИЕ СВОЙСТВА
         public StringAlignment TextAlignment 
         {
-            get {return bl;}
-            set {bl = value;}
+            get {return textAlignment;}
+            set {textAlignment = value;}
         }
         
         public StringAlignment LineAlignment 
         {
-            get {return bm;}
-            set {bm = value;}
+            get {return lineAlignment;}
+            set {lineAlignment = value;}
         }    
         #endregion
 
