@@ -68,7 +68,7 @@ namespace solneVo.Controls
             base.OnMouseDown(e);
             mouseDifX = e.X;
             // Saves the current step so that OnMouseUp can restore it after a drag.
-            this.st = this.scroolStep;
+            this.stepBeforePress = this.scroolStep;
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
@@ -91,7 +91,7 @@ namespace solneVo.Controls
         {
             base.OnMouseUp(e);
             this.mouseDifX = 0;
-            this.scroolStep = st;
+            this.scroolStep = stepBeforePress;
         }
         
         protected override void OnKeyDown(KeyEventArgs e)
@@ -187,7 +187,7 @@ namespace solneVo.Controls
             set { scroolStep = value; }
         }
         private int scroolStep = 1;
-        private int st;
+        private int stepBeforePress;
 
         ///<summary>
         /// Value of a quick scrool step in pixels.
