@@ -64,29 +64,29 @@ namespace solneVo.Controls
 			if (e.Button != MouseButtons.Left) { base.OnMouseMove(e); return; }
 			// Deltas are measured from the last step point, not the press point. Each move event
 			// beyond 20 px emits one flow event and resets that axis.
-			int num = mouseMoveCoord.X - e.X;
-			int num2 = mouseMoveCoord.Y - e.Y;
-			if (Math.Abs(num) > mTouchFlowStepX)
+			int dx = mouseMoveCoord.X - e.X;
+			int dy = mouseMoveCoord.Y - e.Y;
+			if (Math.Abs(dx) > mTouchFlowStepX)
 			{
-				if (num > 0)
+				if (dx > 0)
 				{
-					OnTouchFlow(new TouchFlowEventArgs(Direction.Left, num, num2));
+					OnTouchFlow(new TouchFlowEventArgs(Direction.Left, dx, dy));
 				}
-				if (num < 0)
+				if (dx < 0)
 				{
-					OnTouchFlow(new TouchFlowEventArgs(Direction.Right, num, num2));
+					OnTouchFlow(new TouchFlowEventArgs(Direction.Right, dx, dy));
 				}
 				mouseMoveCoord.X = e.X;
 			}
-			if (Math.Abs(num2) > mTouchFlowStepY)
+			if (Math.Abs(dy) > mTouchFlowStepY)
 			{
-				if (num2 > 0)
+				if (dy > 0)
 				{
-					OnTouchFlow(new TouchFlowEventArgs(Direction.Up, num, num2));
+					OnTouchFlow(new TouchFlowEventArgs(Direction.Up, dx, dy));
 				}
-				if (num2 < 0)
+				if (dy < 0)
 				{
-					OnTouchFlow(new TouchFlowEventArgs(Direction.Down, num, num2));
+					OnTouchFlow(new TouchFlowEventArgs(Direction.Down, dx, dy));
 				}
 				mouseMoveCoord.Y = e.Y;
 			}
@@ -98,29 +98,29 @@ namespace solneVo.Controls
 			base.OnMouseUp(e);
 			// tapStart now holds the press duration in ms.
 			tapStart = Environment.TickCount - tapStart;
-			int num = mouseDownCoord.X - e.X;
-			int num2 = mouseDownCoord.Y - e.Y;
+			int dx = mouseDownCoord.X - e.X;
+			int dy = mouseDownCoord.Y - e.Y;
 			// Release uses total displacement from the press. Horizontal wins over vertical, and
 			// key-ups are only synthesized when enabled in tfKeyOptions.
-			if (Math.Abs(num) > mTouchFlowStepX)
+			if (Math.Abs(dx) > mTouchFlowStepX)
 			{
-				if (num > 0 && tfKeyOptions.kuLeft)
+				if (dx > 0 && tfKeyOptions.kuLeft)
 				{
 					OnKeyUp(new KeyEventArgs(Keys.Left));
 				}
-				if (num < 0 && tfKeyOptions.kuRight)
+				if (dx < 0 && tfKeyOptions.kuRight)
 				{
 					OnKeyUp(new KeyEventArgs(Keys.Right));
 				}
 				mouseDownCoord.X = e.X;
 			}
-			else if (Math.Abs(num2) > mTouchFlowStepY)
+			else if (Math.Abs(dy) > mTouchFlowStepY)
 			{
-				if (num2 > 0 && tfKeyOptions.kuUp)
+				if (dy > 0 && tfKeyOptions.kuUp)
 				{
 					OnKeyUp(new KeyEventArgs(Keys.Up));
 				}
-				if (num2 < 0 && tfKeyOptions.kuDown)
+				if (dy < 0 && tfKeyOptions.kuDown)
 				{
 					OnKeyUp(new KeyEventArgs(Keys.Down));
 				}
