@@ -60,7 +60,7 @@ namespace solneVo.Controls
                 rt.Y += this.Height - tWidth - cBtnHeight;
             }
             // Centre of the cross axis, where the groove is drawn.
-            int half = Orientation == OrientationEnum.Horizontal ? Convert.ToInt32(this.Height / 2) : Convert.ToInt32(this.Width / 2);
+            int half = Orientation == OrientationEnum.Horizontal ? this.Height / 2 : this.Width / 2;
             // line
             if (Orientation == OrientationEnum.Horizontal)
             {
@@ -98,7 +98,7 @@ namespace solneVo.Controls
         private void SetValueByMouse(MouseEventArgs e)
         {
             int tPos = (Orientation == OrientationEnum.Horizontal) ? e.X : e.Y;
-            int pWidth = ((Orientation == OrientationEnum.Horizontal) ? this.Width : this.Height) - Convert.ToInt32(cBtnHeight / 2);
+            int pWidth = ((Orientation == OrientationEnum.Horizontal) ? this.Width : this.Height) - cBtnHeight / 2;
             // Example: width 200, cBtnHeight 20, MaxValue 100 and X 95 give 100 / 190 * 95 = 50.
             // Positions past the end are clamped to MaxValue by the Value setter.
             Value = Convert.ToInt32(Convert.ToDouble(MaxValue) / pWidth * tPos);
