@@ -108,12 +108,12 @@ namespace solneVo.Controls
                             // Integer division. For example, Width 200, spacing 2 and 3 controls
                             // give (200 - 8) / 3 = 64. The total is then 3 × 66 = 198, and a
                             // centered layout starts at 1 + 1 = 2.
-                            ItemSize = Convert.ToInt32((Width - HorizontalSpace * (Controls.Count + 1)) / Controls.Count);
+                            ItemSize = (Width - HorizontalSpace * (Controls.Count + 1)) / Controls.Count;
                             if (ItemSize > DefaultSize) ItemSize = DefaultSize;
                             int totalItemsSize = Controls.Count * (ItemSize + HorizontalSpace);
                             int left = HorizontalSpace;
                             if (Alignment == StringAlignment.Center)
-                                left = Convert.ToInt32((Width - totalItemsSize) / 2) + Convert.ToInt32(HorizontalSpace / 2);
+                                left = (Width - totalItemsSize) / 2 + HorizontalSpace / 2;
                             // Far alignment makes the last item end one space before the right
                             // edge.
                             if (Alignment == StringAlignment.Far)
@@ -129,7 +129,7 @@ namespace solneVo.Controls
                                 if (this.Stretch)
                                     ctrlItem.Height = Height - 2 * VerticalSpace;
                                 if (Alignment == StringAlignment.Center)
-                                    topItem = Convert.ToInt32((Height - ctrlItem.Height) / 2);
+                                    topItem = (Height - ctrlItem.Height) / 2;
                                 if (Alignment == StringAlignment.Far)
                                     topItem = Height - ctrlItem.Height - VerticalSpace;
                                 ctrlItem.Top = topItem;
@@ -140,12 +140,12 @@ namespace solneVo.Controls
                             {
                                 // Same arithmetic as the horizontal case, applied to Height and
                                 // VerticalSpace.
-                                ItemSize = Convert.ToInt32((Height - VerticalSpace * (Controls.Count + 1)) / Controls.Count);
+                                ItemSize = (Height - VerticalSpace * (Controls.Count + 1)) / Controls.Count;
                                 if (ItemSize > DefaultSize) ItemSize = DefaultSize;
                                 int totalItemsSize = Controls.Count * (ItemSize + VerticalSpace);
                                 int top = VerticalSpace;
                                 if (Alignment == StringAlignment.Center)
-                                    top = Convert.ToInt32((Height - totalItemsSize) / 2) + Convert.ToInt32(VerticalSpace / 2);
+                                    top = (Height - totalItemsSize) / 2 + VerticalSpace / 2;
                                 if (Alignment == StringAlignment.Far)
                                     top = Height - totalItemsSize;
 
@@ -161,7 +161,7 @@ namespace solneVo.Controls
                                     else
                                     {
                                         if (Alignment == StringAlignment.Center)
-                                            leftItem = Convert.ToInt32((Width - ctrlItem.Width) / 2);
+                                            leftItem = (Width - ctrlItem.Width) / 2;
                                         if (Alignment == StringAlignment.Far)
                                             leftItem = this.Width - ctrlItem.Width - HorizontalSpace;
                                     }
