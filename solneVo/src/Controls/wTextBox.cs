@@ -103,7 +103,7 @@ namespace solneVo.Controls
             {
                 m_TextBox.Width = Width - 8;
                 m_TextBox.Height = Height - 2;
-                m_TextBox.Top = System.Convert.ToInt32((Height - m_TextBox.Height) / 2);
+                m_TextBox.Top = (Height - m_TextBox.Height) / 2;
                 m_TextBox.Left = 4;
             }
         }
