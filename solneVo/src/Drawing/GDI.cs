@@ -18,7 +18,7 @@ namespace solneVo.Drawing
         private static float dpikX = 1f;
         private static float dpikY = 1f;
         private static int itemHeight;
-        private static bool bc;
+        private static bool isSmartPhone;
 
         /// <summary>
         /// DPI is read once from the desktop DC, so later DPI changes are not picked up.
@@ -54,11 +54,11 @@ namespace solneVo.Drawing
         {
             get
             {
-                return bc;
+                return isSmartPhone;
             }
             set
             {
-                bc = value;
+                isSmartPhone = value;
             }
         }
 
