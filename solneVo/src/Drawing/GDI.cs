@@ -36,7 +36,7 @@ namespace solneVo.Drawing
                 }
                 // This must run after the ratios are set. GetDpiY(32) gives 32 at 96 DPI and 64 at
                 // 192 DPI.
-                itemHeight = Convert.ToInt32(GetDpiY(32));
+                itemHeight = GetDpiY(32);
             }
             finally
             {
