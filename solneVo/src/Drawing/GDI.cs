@@ -207,14 +207,14 @@ namespace solneVo.Drawing
                 {
                     try
                     {
-                        using (Graphics graphics = Graphics.FromHdc(hdcSource))
-                        using (Graphics graphics2 = Graphics.FromImage(bitmap))
+                        using (Graphics sourceGraphics = Graphics.FromHdc(hdcSource))
+                        using (Graphics destGraphics = Graphics.FromImage(bitmap))
                         {
                             // Each HDC is handed back to its Graphics, which only then holds the copy.
-                            IntPtr hdcDest = graphics2.GetHdc(), hdcSrc = graphics.GetHdc();
+                            IntPtr hdcDest = destGraphics.GetHdc(), hdcSrc = sourceGraphics.GetHdc();
                             ApiGDI.BitBlt(hdcDest, 0, 0, Bounds.Width, Bounds.Height, hdcSrc, Bounds.Left, Bounds.Top, ApiGDI.SRCCOPY);
-                            graphics.ReleaseHdc(hdcSrc);
-                            graphics2.ReleaseHdc(hdcDest);
+                            sourceGraphics.ReleaseHdc(hdcSrc);
+                            destGraphics.ReleaseHdc(hdcDest);
                         }
                     }
                     finally
