@@ -167,30 +167,30 @@ namespace solneVo.Drawing
             }
         }
 
-        public static void SetEdgeColors(this Bitmap srcBitmap, int x, int y, int width, int height, Color[] cl)
+        public static void SetEdgeColors(this Bitmap srcBitmap, int x, int y, int width, int height, Color[] edgeColors)
         {
             try
             {
                 // A null array does nothing. An array of fewer than 12 throws
                 // IndexOutOfRangeException, which the catch swallows after the earlier pixels are
                 // already written.
-                if (cl != null)
+                if (edgeColors != null)
                 {
-                    srcBitmap.SetColor(x, y, cl[0]);
-                    srcBitmap.SetColor(x, y + 1, cl[1]);
-                    srcBitmap.SetColor(x + 1, y, cl[2]);
+                    srcBitmap.SetColor(x, y, edgeColors[0]);
+                    srcBitmap.SetColor(x, y + 1, edgeColors[1]);
+                    srcBitmap.SetColor(x + 1, y, edgeColors[2]);
 
-                    srcBitmap.SetColor(x, y + height - 1, cl[3]);
-                    srcBitmap.SetColor(x + 1, y + height - 1, cl[4]);
-                    srcBitmap.SetColor(x, y + height - 2, cl[5]);
+                    srcBitmap.SetColor(x, y + height - 1, edgeColors[3]);
+                    srcBitmap.SetColor(x + 1, y + height - 1, edgeColors[4]);
+                    srcBitmap.SetColor(x, y + height - 2, edgeColors[5]);
 
-                    srcBitmap.SetColor(x + width - 1, y, cl[6]);
-                    srcBitmap.SetColor(x + width - 1, y + 1, cl[7]);
-                    srcBitmap.SetColor(x + width - 2, y, cl[8]);
+                    srcBitmap.SetColor(x + width - 1, y, edgeColors[6]);
+                    srcBitmap.SetColor(x + width - 1, y + 1, edgeColors[7]);
+                    srcBitmap.SetColor(x + width - 2, y, edgeColors[8]);
 
-                    srcBitmap.SetColor(x + width - 1, y + height - 1, cl[9]);
-                    srcBitmap.SetColor(x + width - 2, y + height - 1, cl[10]);
-                    srcBitmap.SetColor(x + width - 1, y + height - 2, cl[11]);
+                    srcBitmap.SetColor(x + width - 1, y + height - 1, edgeColors[9]);
+                    srcBitmap.SetColor(x + width - 2, y + height - 1, edgeColors[10]);
+                    srcBitmap.SetColor(x + width - 1, y + height - 2, edgeColors[11]);
                 }
             }
             catch { }
