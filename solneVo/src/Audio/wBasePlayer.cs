@@ -108,20 +108,20 @@ namespace solneVo.Audio
 					// Tick interval is the duration per step of 2 units, e.g. 2000 ms over 0 to 100
 					// gives 40 ms. The uint difference wraps when falling, but the int cast and
 					// Abs recover it: 10 - 50 gives -40, then 40.
-					int l = 2 * msDuration / Math.Abs((int)(volTo - volFrom));
+					int msInterval = 2 * msDuration / Math.Abs((int)(volTo - volFrom));
 					// A duration shorter than half the volume difference gives an interval of 0, so
 					// the target is set at once without a timer.
-					if (l > 0)
+					if (msInterval > 0)
 					{
 						Volume			= volFrom;
 						ReleaseVolumeTimer();
-						trVolumeEffect	= new System.Threading.Timer(new TimerCallback(trVolumeEffectTick), autoEvent, l, l);
+						trVolumeEffect	= new System.Threading.Timer(new TimerCallback(trVolumeEffectTick), autoEvent, msInterval, msInterval);
 					}
 					else
 						Volume = volTo;
 
 					// Without a timer the target is already set and nothing would release the wait.
-					if (sync && l > 0)
+					if (sync && msInterval > 0)
 					{
 						// Blocks until a tick reaches the target or the timer is released.
 						autoEvent.WaitOne();
