@@ -548,10 +548,10 @@ namespace solneVo.Audio
         /// </summary>
         public void Play(double position, double duration)
         {
-            List<wmpInterval> inter = new List<wmpInterval>(1);
-            var inter1 = new wmpInterval() { Position = position, Duration = duration, Repeat = 1 };
-            inter.Add(inter1);
-            Play(inter);
+            List<wmpInterval> intervals = new List<wmpInterval>(1);
+            var interval = new wmpInterval() { Position = position, Duration = duration, Repeat = 1 };
+            intervals.Add(interval);
+            Play(intervals);
         }
         public void Play(System.Collections.Generic.List<wmpInterval> list)
         {
