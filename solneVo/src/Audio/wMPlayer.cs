@@ -833,11 +833,11 @@ namespace solneVo.Audio
             string[] ss;
             if (!string.IsNullOrEmpty(filter))
             {
-                var d = filter.Split('|');
-                foreach (var f in d)
+                var patterns = filter.Split('|');
+                foreach (var pattern in patterns)
                 {
-                    if (f == "") ss = Directory.GetFiles(path);
-                    else ss = Directory.GetFiles(path, f.Trim());
+                    if (pattern == "") ss = Directory.GetFiles(path);
+                    else ss = Directory.GetFiles(path, pattern.Trim());
                     res.AddRange(ss);
                 }
             }
