@@ -600,7 +600,7 @@ namespace solneVo.Controls
             // when that is smaller. For example, height 320 and 5 rows give 288 / 5 = 57.6,
             // rounded to 58. With GDI.ItemHeight 24 the row becomes 29.
             this.itemHeight = Convert.ToInt32((Parent.Height - 0.1 * Parent.Height) / iCount);
-            if (Convert.ToInt32(GDI.ItemHeight) < itemHeight)
+            if (GDI.ItemHeight < itemHeight)
                 this.itemHeight = Convert.ToInt32(GDI.ItemHeight * 1.2);
 
             this.Height = (2 * osy + itemHeight * iCount);
@@ -611,8 +611,8 @@ namespace solneVo.Controls
             if (parentMenu == null)
             {
                 // Top-Level menu
-                this.Top = Convert.ToInt32((Parent.Height - this.Height) / 2);
-                this.Left = Convert.ToInt32((Parent.Width - this.Width) / 2);
+                this.Top = (Parent.Height - this.Height) / 2;
+                this.Left = (Parent.Width - this.Width) / 2;
             }
             else
             {
