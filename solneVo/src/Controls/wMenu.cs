@@ -732,8 +732,7 @@ namespace solneVo.Controls
             if (selItemIndex == itemIndex)
             {
                 
-                Color[] colors = null;
-                colors = BitmapEx.GetEdgeColors(this.BufferImage, 0, fy, this.Width, itemHeight);
+                Color[] colors = BitmapEx.GetEdgeColors(this.BufferImage, 0, fy, this.Width, itemHeight);
 
                 const int marginX = 0;
                 Color fColor = itemIndex == popupMenu.MenuItems.Count || popupMenu.MenuItems[itemIndex].Enabled == true ? this.ForeColor : Color.Gray;
@@ -899,8 +898,7 @@ namespace solneVo.Controls
             {
                 return iCount - 1;
             }
-            int resItem = iCount - 1 - (Height - osy - y - 1) / itemHeight;
-            return resItem;
+            return iCount - 1 - (Height - osy - y - 1) / itemHeight;
         }
 
         #region Properties
