@@ -810,20 +810,20 @@ namespace solneVo.Controls
 
             if (selItem != -1)
             {
-                // The "<<<" row has no MenuItem, so mis is null and the else branch goes back.
-                MenuItem mis = selectedItemIndex < popupMenu.MenuItems.Count ? popupMenu.MenuItems[selectedItemIndex] : null;
+                // The "<<<" row has no MenuItem, so selectedItem is null and the else branch goes back.
+                MenuItem selectedItem = selectedItemIndex < popupMenu.MenuItems.Count ? popupMenu.MenuItems[selectedItemIndex] : null;
                 
                 // activate submenus
-                if (mis != null && KeyCode != Keys.Left && popupMenu.MenuItems[selItem].Enabled)
+                if (selectedItem != null && KeyCode != Keys.Left && popupMenu.MenuItems[selItem].Enabled)
                 {
-                    if (mis.MenuItems != null && mis.MenuItems.Count > 0 && 
+                    if (selectedItem.MenuItems != null && selectedItem.MenuItems.Count > 0 && 
                         (KeyCode == Keys.Right || KeyCode == Keys.Return || this.IsNumericKey(KeyCode)))
                     {
                         // As for the soft keys, the item's Popup and Click handlers run first.
-                        wMenu.InvokeMenuPopup(mis);
-                        wMenu.InvokeMenuClick((Control)this.Parent, mis);
+                        wMenu.InvokeMenuPopup(selectedItem);
+                        wMenu.InvokeMenuClick((Control)this.Parent, selectedItem);
                         this.childMenu = new wPopupMenu(this, this.Parent, this.ownerMenu);
-                        this.childMenu.ShowMenu(mis);
+                        this.childMenu.ShowMenu(selectedItem);
                         return;
                     }
                         
@@ -832,11 +832,11 @@ namespace solneVo.Controls
                         // The menu tree is closed before the Click handlers run.
                         Control pForm = (Control)this.Parent;
                         HideAll(this);
-                        wMenu.InvokeMenuClick(pForm, mis);
+                        wMenu.InvokeMenuClick(pForm, selectedItem);
                         return;
                     }
                 }
-                else if (mis == null || KeyCode == Keys.Left) // end of submenu; a disabled item does nothing
+                else if (selectedItem == null || KeyCode == Keys.Left) // end of submenu; a disabled item does nothing
                 {
                     if (this.parentMenu == null)
                     {
@@ -1024,16 +1024,16 @@ namespace solneVo.Controls
                         // cast.
                         EventHandler invoker = (sender2, e2) =>
                         {
-                            int cPixel = Alpha + thStep;
-                            if (cPixel < 0)
+                            int newAlpha = Alpha + thStep;
+                            if (newAlpha < 0)
                             {
-                                cPixel = 0;
+                                newAlpha = 0;
                             }
-                            if (cPixel > 255)
+                            if (newAlpha > 255)
                             {
-                                cPixel = 255;
+                                newAlpha = 255;
                             }
-                            Alpha = (byte)cPixel;
+                            Alpha = (byte)newAlpha;
 
                             this.Invalidate();
                             return;
