@@ -587,7 +587,7 @@ namespace solneVo.Controls
             {
                 EventHandler getViableCount = delegate(object sender, EventArgs e)
                 {
-                    viewableCount = System.Convert.ToInt32((this.ClientSize.Height - top) / ItemHeight);
+                    viewableCount = (this.ClientSize.Height - top) / ItemHeight;
                 };
                 if (!disposed) if (this.InvokeRequired) this.Invoke(getViableCount); else getViableCount(null, null);                
                 return viewableCount;
