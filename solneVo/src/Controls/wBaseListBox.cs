@@ -308,16 +308,16 @@ namespace solneVo.Controls
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            if (e.KeyChar == (char)13) // enter - активация элемента, он же и Enter
+            if (e.KeyChar == (char)Keys.Return) // enter - активация элемента, он же и Enter
             {
                 if (itemActivate != null) itemActivate(this, e);
             }
             // Keys '1'..'9' select indexes 0..8, and '0' is ignored. A digit past the end clears
             // the selection through the SelectedIndex setter. The digit of the row already
             // selected activates it.
-            if (e.KeyChar > (char)48 && e.KeyChar <= (char)57) // выделение элемента по кнопке 1....9
+            if (e.KeyChar > '0' && e.KeyChar <= '9') // выделение элемента по кнопке 1....9
             {
-                int selItemIndex = (System.Convert.ToInt32(e.KeyChar) - 49);
+                int selItemIndex = e.KeyChar - '1';
                 if (selItemIndex != selIndex) SelectedIndex = selItemIndex;
                 else if (itemActivate != null) itemActivate(this, e);
             }
