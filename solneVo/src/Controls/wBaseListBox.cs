@@ -125,8 +125,7 @@ namespace solneVo.Controls
                 base.Font = value;
                 // Row height is 2.6 × the font size, scaled by GDI.GetDpiY. Example: 9 pt gives
                 // 23.4, which rounds to 23 before scaling.
-                int tHeight = System.Convert.ToInt32(base.Font.Size * 2.6);
-                itemHeight = GDI.GetDpiY(tHeight);
+                itemHeight = GDI.GetDpiY(System.Convert.ToInt32(base.Font.Size * 2.6));
             }
         }
 
@@ -221,8 +220,7 @@ namespace solneVo.Controls
         private void PaintItem(Graphics graphics, int Index)
         {
             itemRect.Y = top + (Index - topIndex) * itemHeight;
-            int rectWidth = this.Width - (ViewableItemCount < Count ? GDI.GetDpiX(4) : GDI.GetDpiX(1));
-            itemRect.Width = rectWidth;
+            itemRect.Width = this.Width - (ViewableItemCount < Count ? GDI.GetDpiX(4) : GDI.GetDpiX(1));
             itemRect.Height = itemHeight;
             DrawItemState drawState;
             if (Index == selIndex) drawState = DrawItemState.Selected; else drawState = DrawItemState.None;
