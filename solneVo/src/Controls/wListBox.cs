@@ -85,8 +85,8 @@ namespace solneVo.Controls
                     imageList = value;
                     imgRect.X = DRAW_OFFSET;
                     YimgOff = (ItemHeight - imageList.ImageSize.Height)/2;
-                    imgRect.Width = (int)imageList.ImageSize.Width;
-                    imgRect.Height = (int)imageList.ImageSize.Height;
+                    imgRect.Width = imageList.ImageSize.Width;
+                    imgRect.Height = imageList.ImageSize.Height;
                 }                
             }
         }
