@@ -161,8 +161,8 @@ namespace solneVo.Controls
                             // With BackgroundImageColor left Transparent, each image's own
                             // top-left colour is keyed out. Every pixel of that colour in the
                             // image is not drawn.
-                            Color m_BackgroundImageColor = (backgroundImageColor == Color.Transparent) ? GetBackgroundImageColor(image) : backgroundImageColor;
-                            imageAttr.SetColorKey(m_BackgroundImageColor, m_BackgroundImageColor);                            
+                            Color keyColor = (backgroundImageColor == Color.Transparent) ? GetBackgroundImageColor(image) : backgroundImageColor;
+                            imageAttr.SetColorKey(keyColor, keyColor);                            
                             imgRect.Y = (tmpRect.Y + YimgOff)+1;
                             e.Graphics.DrawImage(image, imgRect, 0, 0, image.Width, image.Height,
                                 GraphicsUnit.Pixel, imageAttr);
