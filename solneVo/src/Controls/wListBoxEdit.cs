@@ -100,7 +100,7 @@ namespace solneVo.Controls
 		protected virtual void OnEditItem(object sender, EditItemEventArgs e)
 		{
 			if (editItemHandler != null)
-				editItemHandler(sender, (EventArgs)e);
+				editItemHandler(sender, e);
 		}
 
 		/// <summary>
