@@ -201,7 +201,7 @@ namespace solneVo.Controls
 							dir.Add(dirs[i]);
 						dir.Sort(new solneVo.Controls.SimpleComparer() );
 
-						foreach (string fi in (ICollection)dir )
+						foreach (string fi in dir )
 						{
 							lbi = new ListBoxItem(Path.GetFileName(fi));
 							lbi.ImageIndex = 0;
@@ -215,7 +215,7 @@ namespace solneVo.Controls
 						if (!onlyDirectory)
 							dir.AddRange(DirectoryEx.GetFiles(currentDirectory, filter, SearchOption.TopDirectoryOnly));
 						dir.Sort(new solneVo.Controls.SimpleComparer() );
-						foreach (string f in (ICollection)dir )
+						foreach (string f in dir )
 						{
 							string s = Path.GetFileName(f);
 							if (this.IndexOf(s) == -1)
