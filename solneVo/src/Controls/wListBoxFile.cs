@@ -74,8 +74,8 @@ namespace solneVo.Controls
 			// handed to ChangeSelected, which enters folders only.
 			if (SelectedIsFile && !onlyDirectory) 
 			{
-				if (ItemChanged != null)
-					ItemChanged(this, e);
+				if (itemSelected != null)
+					itemSelected(this, e);
 			}
 			else
 				ChangeSelected();
@@ -91,8 +91,8 @@ namespace solneVo.Controls
 			// unset and activated the row again, so a file raised ItemSelected twice; the flag is
 			// set here, while the base's own activation (which enters folders) stays out.
 			doubleClicked = true;
-			if (ItemChanged != null)
-				ItemChanged(this, e);
+			if (itemSelected != null)
+				itemSelected(this, e);
 		}
 
 		/// <summary>
@@ -164,14 +164,14 @@ namespace solneVo.Controls
 		/// <summary>
 		/// Item is selected
 		/// </summary>
-		private EventHandler	ItemChanged	= null;
+		private EventHandler	itemSelected	= null;
 		/// <summary>
 		/// Raised when a file is selected
 		/// </summary>
 		public event EventHandler ItemSelected
 		{
-			add { ItemChanged += value; }
-			remove { ItemChanged -= value; }
+			add { itemSelected += value; }
+			remove { itemSelected -= value; }
 		}
 
 		public void RefreshList()
