@@ -47,12 +47,12 @@ namespace solneVo.Controls
             List<string> items = new List<string>();
             for (int i = 0; i < Items.Count; i++)
             {
-                string si = Items[i].ToString();
-                if (si == Text)
+                string itemText = Items[i].ToString();
+                if (itemText == Text)
                 {
                     index = i;
                 }
-                items.Add(si);
+                items.Add(itemText);
             }
             // The list and the index are passed by ref, so the dialog can hand back an edited list
             // and a new selection.
@@ -176,9 +176,9 @@ namespace solneVo.Controls
 
         public void AddStringItems(List<string> items)
         {
-            foreach (string i in items)
+            foreach (string item in items)
             {
-                Items.Add(i);
+                Items.Add(item);
             }
         }
 
