@@ -53,30 +53,30 @@ namespace solneVo.Controls
 
 		protected override void DrawBackFace(Graphics g)
 		{
-			int s;
-			int f;
-			s = 2;
-			f = m_pos * 3;
+			int length;
+			int start;
+			length = 2;
+			start = m_pos * 3;
 
 			if (m_pos == 0)
 			{
 				// The day highlight excludes the dot, so "5." gives a length of 1.
-				s = (this.Value.ToString("d.").Length - 1);
+				length = (this.Value.ToString("d.").Length - 1);
 			}
 			if (m_pos == 1)
 			{
-				// The month starts after the day, its dot and the space. For "12. March", f is 4
-				// and s is 9 - 4 = 5.
-				f = this.Value.ToString("d.").Length + 1;
-				s = this.Value.ToString("d. MMMM").Length - (int)f;
+				// The month starts after the day, its dot and the space. For "12. March", start is
+				// 4 and length is 9 - 4 = 5.
+				start = this.Value.ToString("d.").Length + 1;
+				length = this.Value.ToString("d. MMMM").Length - start;
 			}
 			if (m_pos == 2)
 			{
-				f = this.Value.ToString("d. MMMM ").Length;
+				start = this.Value.ToString("d. MMMM ").Length;
 				// The year is assumed to be four characters wide.
-				s = 4;
+				length = 4;
 			}
-			DrawFace(g, f, s);
+			DrawFace(g, start, length);
 			if (this.Visible == true)
 			{
 				SizeF measureSize = g.MeasureString(Text, this.Font);
@@ -85,9 +85,9 @@ namespace solneVo.Controls
 					left = (Width - (int)measureSize.Width) / 2;
 				if (this.TextAlign == HorizontalAlignment.Right)
 					left = Width - (int)measureSize.Width - cBtnHeight - 2;
-				if (this.Focused == true && this.Enabled && f > -1)
+				if (this.Focused == true && this.Enabled && start > -1)
 				{
-					wControls.DrawSelection(this, g, Text, f, s, left);
+					wControls.DrawSelection(this, g, Text, start, length, left);
 				}
 			}
 		}
@@ -126,11 +126,11 @@ namespace solneVo.Controls
 		int lastVal = 0;
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			if (e.KeyChar == (char)13)
+			if (e.KeyChar == (char)Keys.Return)
 			{
 				this.OnMouseDown(null);
 			}
-			if (e.KeyChar == (char)8 || e.KeyChar == (char)27)
+			if (e.KeyChar == (char)Keys.Back || e.KeyChar == (char)Keys.Escape)
 			{
 				e.Handled = true;
 				// Backspace and Escape return the selection to the day.
@@ -146,22 +146,22 @@ namespace solneVo.Controls
 						m_pos = 0;
 					}
 
-					int tPos = 0;
+					int digit = 0;
 
 
 					if ((e.KeyChar >= '0') & (e.KeyChar <= '9'))
-						tPos = e.KeyChar - '0';
+						digit = e.KeyChar - '0';
 					if ((e.KeyChar >= '`') & (e.KeyChar <= 'i'))
-						tPos = e.KeyChar - '`';
+						digit = e.KeyChar - '`';
 
-					lastVal = lastVal * 10 + tPos;
+					lastVal = lastVal * 10 + digit;
 					try
 					{
 						SetDate(lastVal);
 					}
 					catch
 					{
-						lastVal = tPos;
+						lastVal = digit;
 						SetDate(lastVal);
 					}
 				}
