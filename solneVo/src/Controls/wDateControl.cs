@@ -182,7 +182,7 @@ namespace solneVo.Controls
 			{
 				return;
 			}
-			CreateGdiObjectsEx();
+			CreateDayPicker();
 			// The calendar is added to the form once and reused on later taps.
 			if (m_dayPicker.Parent == null)
 			{
@@ -284,7 +284,7 @@ namespace solneVo.Controls
 				this.ValueChanged(this, e);
 		}
 
-		private void CreateGdiObjectsEx()
+		private void CreateDayPicker()
 		{
 			if (this.m_dayPicker == null)
 			{
