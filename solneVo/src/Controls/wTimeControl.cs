@@ -131,8 +131,8 @@ namespace solneVo.Controls
 			string AM = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.AMDesignator.ToLower();
 
 			string Str;
-			int s;
-			int f;
+			int length;
+			int start;
 			if (m_format != DatePickerFormat.Long)
 			{
 				Str = this.Value.ToShortTimeString();
@@ -141,49 +141,49 @@ namespace solneVo.Controls
 			{
 				Str = this.Value.ToLongTimeString();
 			}
-			// f is the start index and s the length of the highlight in Str. The default covers
-			// two-character parts spaced three apart. With m_pos -1, f is -3 and no selection is
-			// drawn.
-			s = 2;
-			f = this.m_pos * 3;
+			// The highlight covers length characters of Str from index start. The default covers
+			// two-character parts spaced three apart. With m_pos -1, start is -3 and no selection
+			// is drawn.
+			length = 2;
+			start = this.m_pos * 3;
 			if (this.m_pos == 0)
 			{
 				// The hour ends at the first separator, so "9:05" highlights one character and
 				// "09:05" two.
-				s = Str.IndexOf(TimeSep);
+				length = Str.IndexOf(TimeSep);
 			}
 			if (this.m_pos == 1)
 			{
 
-				f = Str.IndexOf(TimeSep) + 1;
+				start = Str.IndexOf(TimeSep) + 1;
 			}
 			if (this.m_pos == 2 & this.m_format == DatePickerFormat.Long)
 			{
-				f = Str.IndexOf(TimeSep, Str.IndexOf(TimeSep) + 1) + 1;
+				start = Str.IndexOf(TimeSep, Str.IndexOf(TimeSep) + 1) + 1;
 			}
 			if (this.m_pos == 2 & IsMilitaryTime & this.m_format == DatePickerFormat.Short)
 			{
-				f = Str.ToLower().IndexOf(PM);
-				if (f == -1)
+				start = Str.ToLower().IndexOf(PM);
+				if (start == -1)
 				{
-					f = Str.ToLower().IndexOf(AM);
+					start = Str.ToLower().IndexOf(AM);
 				}
 			}
 			if (this.m_pos == 3 && IsMilitaryTime && this.m_format == DatePickerFormat.Long)
 			{
-				f = Str.ToLower().IndexOf(PM);
-				if (f == -1)
+				start = Str.ToLower().IndexOf(PM);
+				if (start == -1)
 				{
-					f = Str.ToLower().IndexOf(AM);
+					start = Str.ToLower().IndexOf(AM);
 					// The highlight length follows whichever designator is present.
-					s = AM.Length;
+					length = AM.Length;
 				}
 				else
 				{
-					s = PM.Length;
+					length = PM.Length;
 				}
 			}
-			DrawFace(g, f, s);
+			DrawFace(g, start, length);
 
 			if (this.Visible == true)
 			{
@@ -193,8 +193,8 @@ namespace solneVo.Controls
 					left = (Width - (int)measureSize.Width) / 2;
 				if (this.TextAlign == HorizontalAlignment.Right)
 					left = Width - (int)measureSize.Width - cBtnHeight - 2;
-				if (this.Focused == true && Enabled && f > -1)
-					wControls.DrawSelection(this, g, Text, f, s, left);
+				if (this.Focused == true && Enabled && start > -1)
+					wControls.DrawSelection(this, g, Text, start, length, left);
 				wControls.DrawRightRLButton(g, this);
 			}
 		}
@@ -241,7 +241,7 @@ namespace solneVo.Controls
 			try
 			{
 				// Backspace and Escape clear the selection, and the next digit goes to hours.
-				if (e.KeyChar == (char)8 || e.KeyChar == (char)27)
+				if (e.KeyChar == (char)Keys.Back || e.KeyChar == (char)Keys.Escape)
 				{
 					e.Handled = true;
 					this.m_pos = -1;
@@ -254,27 +254,27 @@ namespace solneVo.Controls
 						this.m_pos = 0;
 					}
 
-					int tPos = 0;
+					int digit = 0;
 
 
 					if ((e.KeyChar >= '0') & (e.KeyChar <= '9'))
-						tPos = e.KeyChar - '0';
+						digit = e.KeyChar - '0';
 					// '`' to 'i' have the same codes as Keys.NumPad0 to NumPad9, so they count as
 					// digits 0 to 9.
 					if ((e.KeyChar >= '`') & (e.KeyChar <= 'i'))
-						tPos = e.KeyChar - '`';
+						digit = e.KeyChar - '`';
 
 					// Digits accumulate, so 1 then 5 gives 15. If the total is out of range for
 					// the part, the constructor throws and entry restarts with the last digit. For
 					// example, hour 15 then 7 gives 157, which fails, so the hour becomes 7.
-					lastVal = lastVal * 10 + tPos;
+					lastVal = lastVal * 10 + digit;
 					try
 					{
 						SetTime(lastVal);
 					}
 					catch
 					{
-						lastVal = tPos;
+						lastVal = digit;
 						SetTime(lastVal);
 					}
 
