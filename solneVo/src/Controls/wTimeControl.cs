@@ -108,7 +108,7 @@ namespace solneVo.Controls
 			}
 		}
 
-		public bool IsMilitaryTime
+		public bool ShowsAmPm
 		{
 			get
 			{
@@ -161,7 +161,7 @@ namespace solneVo.Controls
 			{
 				start = Str.IndexOf(TimeSep, Str.IndexOf(TimeSep) + 1) + 1;
 			}
-			if (this.m_pos == 2 & IsMilitaryTime & this.m_format == DatePickerFormat.Short)
+			if (this.m_pos == 2 & ShowsAmPm & this.m_format == DatePickerFormat.Short)
 			{
 				start = Str.ToLower().IndexOf(PM);
 				if (start == -1)
@@ -169,7 +169,7 @@ namespace solneVo.Controls
 					start = Str.ToLower().IndexOf(AM);
 				}
 			}
-			if (this.m_pos == 3 && IsMilitaryTime && this.m_format == DatePickerFormat.Long)
+			if (this.m_pos == 3 && ShowsAmPm && this.m_format == DatePickerFormat.Long)
 			{
 				start = Str.ToLower().IndexOf(PM);
 				if (start == -1)
@@ -210,7 +210,7 @@ namespace solneVo.Controls
 					this.m_pos += 1;
 					lastVal = 0;
 					if ((this.m_pos == 3 || (this.m_format == DatePickerFormat.Short && this.m_pos == 2))
-						 && ((IsMilitaryTime == false)) || ((this.m_pos == 4 || (this.m_format == DatePickerFormat.Short && this.m_pos == 3)) && IsMilitaryTime))
+						 && ((ShowsAmPm == false)) || ((this.m_pos == 4 || (this.m_format == DatePickerFormat.Short && this.m_pos == 3)) && ShowsAmPm))
 					{
 						this.m_pos = 0;
 						base.OnKeyDown(e);
@@ -300,14 +300,14 @@ namespace solneVo.Controls
 				Focus();
 				int tItems = 2;
 
-				if (this.m_format == DatePickerFormat.Short & IsMilitaryTime == true)
+				if (this.m_format == DatePickerFormat.Short & ShowsAmPm == true)
 				{
 					tItems = 3;
 				}
 
 				if (this.m_format == DatePickerFormat.Long)
 				{
-					tItems = IsMilitaryTime ? 4 : 3;
+					tItems = ShowsAmPm ? 4 : 3;
 				}
 
 				this.m_pos = -1;
@@ -349,11 +349,11 @@ namespace solneVo.Controls
 				{
 					this.Value = this.Value.AddSeconds(val);
 				}
-				if (this.m_format == DatePickerFormat.Short & IsMilitaryTime == true && this.m_pos == 2)
+				if (this.m_format == DatePickerFormat.Short & ShowsAmPm == true && this.m_pos == 2)
 				{
 					this.Value = this.Value.AddHours(12 * val);
 				}
-				if (this.m_format == DatePickerFormat.Long && IsMilitaryTime == true && this.m_pos == 3)
+				if (this.m_format == DatePickerFormat.Long && ShowsAmPm == true && this.m_pos == 3)
 				{
 					this.Value = this.Value.AddHours(12 * val);
 				}
