@@ -217,11 +217,11 @@ namespace solneVo.Controls
 
             Point pt = Const.DaysGrid;
 
-            for (int row = 0; row < 6; row++)
+            for (int row = 0; row < Const.NumRows; row++)
             {
-                for (int col = 0; col < 7; col++)
+                for (int col = 0; col < Const.NumCols; col++)
                 {
-                    DateTime dt = m_days[row * 7 + col];
+                    DateTime dt = m_days[row * Const.NumCols + col];
                     // Single-digit days are shifted 4 px to sit roughly centred in their cell. The
                     // same shift is used in DrawDay and DrawCurSelection.
                     int iOffset = (dt.Day < 10) ? 4 : 0;
@@ -475,8 +475,8 @@ namespace solneVo.Controls
         {
             Point pt = Const.DaysGrid;
 
-            pt.X += (index % 7) * Const.DaysCell.Width;
-            pt.Y += (index / 7) * (Const.DaysCell.Height + 1);
+            pt.X += (index % Const.NumCols) * Const.DaysCell.Width;
+            pt.Y += (index / Const.NumCols) * (Const.DaysCell.Height + 1);
             return pt;
         }
 
@@ -525,10 +525,10 @@ namespace solneVo.Controls
         /// </summary>
         private int GetDayIndex(int x, int y)
         {
-            Rectangle rc = new Rectangle(0, Const.DaysGrid.Y, Const.DaysCell.Width * 7, Const.BottomLabelsPosY);
+            Rectangle rc = new Rectangle(0, Const.DaysGrid.Y, Const.DaysCell.Width * Const.NumCols, Const.BottomLabelsPosY);
             if (!rc.Contains(x, y))
                 return -1;
-            int n = (x / Const.DaysCell.Width) + ((y - Const.DaysGrid.Y) / (Const.DaysCell.Height + 1)) * 7;
+            int n = (x / Const.DaysCell.Width) + ((y - Const.DaysGrid.Y) / (Const.DaysCell.Height + 1)) * Const.NumCols;
             return n;
         }
 
