@@ -528,8 +528,7 @@ namespace solneVo.Controls
             Rectangle rc = new Rectangle(0, Const.DaysGrid.Y, Const.DaysCell.Width * Const.NumCols, Const.BottomLabelsPosY);
             if (!rc.Contains(x, y))
                 return -1;
-            int n = (x / Const.DaysCell.Width) + ((y - Const.DaysGrid.Y) / (Const.DaysCell.Height + 1)) * Const.NumCols;
-            return n;
+            return (x / Const.DaysCell.Width) + ((y - Const.DaysGrid.Y) / (Const.DaysCell.Height + 1)) * Const.NumCols;
         }
 
         private void UpdateHoverCell(int x, int y)
@@ -582,8 +581,7 @@ namespace solneVo.Controls
 
             if (visible)
             {
-                DateTime dt = val;
-                Value = dt;
+                Value = val;
                 m_captureMouse = false;
                 BackColor = backColor;
                 ForeColor = foreColor;
