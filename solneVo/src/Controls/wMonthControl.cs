@@ -256,8 +256,8 @@ namespace solneVo.Controls
             if (day.Day < 10)
                 pt.X = pt.X + 4;
 
-            Color text = selected ? SystemColors.HighlightText : ForeColor;
-            g.DrawString(day.Day.ToString(), m_font, text, pt.X, pt.Y);
+            Color textColor = selected ? SystemColors.HighlightText : ForeColor;
+            g.DrawString(day.Day.ToString(), m_font, textColor, pt.X, pt.Y);
         }
 
         private void DrawCurSelection(Graphics g)
@@ -379,23 +379,23 @@ namespace solneVo.Controls
         protected override void OnKeyDown(KeyEventArgs e)
         {
             // switch date based on cursor keys
-            int i = 0;
+            int days = 0;
             switch (e.KeyCode)
             {
-                case Keys.Left: i = -1; break;
-                case Keys.Right: i = 1; break;
-                case Keys.Up: i = -7; break;
-                case Keys.Down: i = 7; break;
+                case Keys.Left: days = -1; break;
+                case Keys.Right: days = 1; break;
+                case Keys.Up: days = -7; break;
+                case Keys.Down: days = 7; break;
             }
             // Inside the same month, only the old and new cells are repainted and the event is
             // raised here. Crossing into another month goes through UpdateCurSel so the whole grid
             // is rebuilt.
-            if (i != 0)
+            if (days != 0)
             {
-                DateTime n = m_curSel.AddDays(i);
-                if (m_curSel.Month != n.Month)
+                DateTime newDay = m_curSel.AddDays(days);
+                if (m_curSel.Month != newDay.Month)
                 {
-                    UpdateCurSel(n);
+                    UpdateCurSel(newDay);
                 }
                 else
                 {
@@ -403,13 +403,13 @@ namespace solneVo.Controls
                     try
                     {
                         DrawDay(g, m_curSel, false);
-                        DrawDay(g, n, true);
+                        DrawDay(g, newDay, true);
                     }
                     finally
                     {
                         g.Dispose();
                     }
-                    m_curSel = n;
+                    m_curSel = newDay;
                     UpdateHoverCell(GetDayIndex(m_curSel));
                     if (ValueChanged!=null)
                         ValueChanged(this, EventArgs.Empty);
