@@ -44,7 +44,7 @@ namespace solneVo.Controls
 		{
             // Example: width 200 with a range of 0..100 gives 100. A range as wide as the control
             // or wider gives 1, so a still tap stays a tap.
-            mTouchFlowStepX = Math.Max(Convert.ToInt32(this.Width - (maxValue - minValue)), 1);
+            mTouchFlowStepX = Math.Max(this.Width - (maxValue - minValue), 1);
 		}
 
         private void ValueControlRightKey(object sender, EventArgs e)
@@ -179,27 +179,27 @@ namespace solneVo.Controls
             {
                 if (wControls.IsNumericKey(e.KeyCode))
                 {
-                    int value = 0;
+                    int digit = 0;
                     if (e.KeyCode >= Keys.D0 && e.KeyCode <= Keys.D9)
                     {
-                        // 48 and 96 are the key codes of D0 and NumPad0, so this yields the digit
+                        // Subtracting the key code of D0, or of NumPad0 below, yields the digit
                         // 0..9.
-                        value = e.KeyValue - 48;
+                        digit = e.KeyValue - (int)Keys.D0;
                     }
                     if (e.KeyCode >= Keys.NumPad0 && e.KeyCode <= Keys.NumPad9)
                     {
-                        value = e.KeyValue - 96;
+                        digit = e.KeyValue - (int)Keys.NumPad0;
                     }
                     // Zero resets the value instead of appending. Other digits append: 4 then 2
                     // gives 42; after the entry was cleared they start a new value. Past MaxValue
                     // the value stays at MaxValue.
-                    if (value == 0)
+                    if (digit == 0)
                     {
-                        Value = value;
+                        Value = digit;
                     }
                     else
                     {
-                        Value = (int)Math.Min((flValueNone ? 0 : this.mValue) * 10L + value, maxValue);
+                        Value = (int)Math.Min((flValueNone ? 0 : this.mValue) * 10L + digit, maxValue);
                     }
                 }
                 if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.Back)
