@@ -78,7 +78,7 @@ namespace solneVo.Controls
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            int iDay = Convert.ToInt32(e.X / dayWidth);
+            int iDay = e.X / dayWidth;
             if (iDay > 6)
                 iDay = 6;
             if (iDay < 0)
@@ -115,7 +115,7 @@ namespace solneVo.Controls
         private void DrawDaysOfWeek(Graphics g)
         {
             int iFirstDayOfWeek = (int)DateTimeFormatInfo.CurrentInfo.FirstDayOfWeek;
-            dayWidth = Convert.ToInt32(this.Width / 7);
+            dayWidth = this.Width / 7;
             Rectangle rDay = new Rectangle();
 
             for (int i = 0; i < 7; i++)
