@@ -130,7 +130,7 @@ namespace solneVo.Controls
                 rDay.Width = dayWidth - 2;
                 rDay.Height = this.Height - 2;
                 
-                Color c = ForeColor;
+                Color textColor = ForeColor;
                 if (bdays[i])
                 {
                     wControls.DrawBack(g, rDay, SystemColors.ScrollBar , BackColor, FillTypeEnum.GrandientTwoLines, FillDirection.TopToBottom, 50, 0);
@@ -145,9 +145,9 @@ namespace solneVo.Controls
                     rDay.Height -= 4;
                     wControls.DrawBack(g, rDay.X + 1, rDay.Y + 1, rDay.Width - 2, rDay.Height - 2, SystemColors.Highlight, BackColor, FillTypeEnum.GrandientTwoLines, FillDirection.TopToBottom);
                     
-                    c = BackColor;
+                    textColor = BackColor;
                 }
-                g.DrawString(dayName.Substring(0, 2), rDay, Font, c, StringAlignment.Center, StringAlignment.Center, 0, 0);
+                g.DrawString(dayName.Substring(0, 2), rDay, Font, textColor, StringAlignment.Center, StringAlignment.Center, 0, 0);
             }
         }
 
