@@ -137,10 +137,10 @@ namespace DRADELOR
 		public void thStart()
 		{
 			int second = DateTime.Now.Second;
-			long num = Environment.TickCount;
-			int num2 = 0;
+			long startTicks = Environment.TickCount;
+			int firedTicks = 0;
 			tsec = 0;
-			long num3 = 0L;
+			long drift = 0L;
 			while (!terminate)
 			{
 				if (second != DateTime.Now.Second)
@@ -148,25 +148,24 @@ namespace DRADELOR
 					second = DateTime.Now.Second;
 					if (tsec > 0)
 					{
-						// Drift correction: num3 is how far the tick counter has run ahead of
+						// Drift correction: drift is how far the tick counter has run ahead of
 						// whole wall-clock seconds since the first observed second change.
-						// Example: stdc 300, tsec 2, elapsed 2310 gives num3 10, so tickCount is
+						// Example: stdc 300, tsec 2, elapsed 2310 gives drift 10, so tickCount is
 						// reduced by 10 ms.
-						num3 = Environment.TickCount - num - stdc - 1000 * tsec;
+						drift = Environment.TickCount - startTicks - stdc - 1000 * tsec;
 					}
 					else
 					{
-						stdc = Environment.TickCount - num;
+						stdc = Environment.TickCount - startTicks;
 					}
 					tsec++;
 				}
-				long num4 = Environment.TickCount - num3;
-				tickCount = Convert.ToInt32(num4 - num);
+				tickCount = Convert.ToInt32(Environment.TickCount - drift - startTicks);
 				// Fires at most once per 10 ms pass. Example: tickCount 2500, interval 1000 gives
-				// 2 > num2 1, so one tick. Interval must be nonzero while enabled.
-				if (Convert.ToInt32(tickCount / interval) > num2)
+				// 2 > firedTicks 1, so one tick. Interval must be nonzero while enabled.
+				if (tickCount / interval > firedTicks)
 				{
-					num2 = Convert.ToInt32(tickCount / interval);
+					firedTicks = tickCount / interval;
 					// Each tick runs on a new thread, so handlers are off the UI thread and may
 					// overlap.
 					thTick2 = new Thread(thOnTick);
