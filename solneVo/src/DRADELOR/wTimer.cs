@@ -27,9 +27,9 @@ namespace DRADELOR
 
 		private bool terminate;
 
-		public long stdc;
+		public long firstSecondTicks;
 
-		public int tsec;
+		public int secondsCounted;
 
 		public wTimer()
 		{
@@ -139,26 +139,26 @@ namespace DRADELOR
 			int second = DateTime.Now.Second;
 			long startTicks = Environment.TickCount;
 			int firedTicks = 0;
-			tsec = 0;
+			secondsCounted = 0;
 			long drift = 0L;
 			while (!terminate)
 			{
 				if (second != DateTime.Now.Second)
 				{
 					second = DateTime.Now.Second;
-					if (tsec > 0)
+					if (secondsCounted > 0)
 					{
 						// Drift correction: drift is how far the tick counter has run ahead of
 						// whole wall-clock seconds since the first observed second change.
-						// Example: stdc 300, tsec 2, elapsed 2310 gives drift 10, so tickCount is
-						// reduced by 10 ms.
-						drift = Environment.TickCount - startTicks - stdc - 1000 * tsec;
+						// Example: firstSecondTicks 300, secondsCounted 2, elapsed 2310 gives drift
+						// 10, so tickCount is reduced by 10 ms.
+						drift = Environment.TickCount - startTicks - firstSecondTicks - 1000 * secondsCounted;
 					}
 					else
 					{
-						stdc = Environment.TickCount - startTicks;
+						firstSecondTicks = Environment.TickCount - startTicks;
 					}
-					tsec++;
+					secondsCounted++;
 				}
 				tickCount = Convert.ToInt32(Environment.TickCount - drift - startTicks);
 				// Fires at most once per 10 ms pass. Example: tickCount 2500, interval 1000 gives
