@@ -98,12 +98,12 @@ namespace solneVo.Audio {
         }
         public int GetBufferedSize() {
             int buffered = 0;
-            WaveOutBuffer b = m_Buffers;
+            WaveOutBuffer buffer = m_Buffers;
             do {
-                buffered += b.Buffered;
-                b = b.NextBuffer;
+                buffered += buffer.Buffered;
+                buffer = buffer.NextBuffer;
             }
-            while (b != m_Buffers);
+            while (buffer != m_Buffers);
             return buffered;
         }
 
@@ -150,11 +150,11 @@ namespace solneVo.Audio {
                     else {
                         // With no fill callback, for example after Dispose clears it, buffers are
                         // filled with silence so the device keeps getting data.
-                        byte ddm_zero = m_zero;
+                        byte silence = m_zero;
                         byte[] data = new byte[m_CurrentBuffer.Size];
 
                         for (int index = 0; index < data.Length; index++) {
-                            data[index] = ddm_zero;
+                            data[index] = silence;
                         }
 
                         Marshal.Copy(data, 0, m_CurrentBuffer.Data, data.Length);
