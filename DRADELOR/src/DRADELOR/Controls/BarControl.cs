@@ -50,11 +50,11 @@ namespace DRADELOR.Controls
         // Width 200 and Length 8 give w = 25; position 3 then gives x = 75 and the label "4".
         int w = Width / Length;
         int x = w * position;
-        string num = (position + 1).ToString();
+        string label = (position + 1).ToString();
         GraphicsEx.FillRectangle(g, new Rectangle(x + 2, 2, w - 2, Height - 4), FillTypeEnum.Glass, FillDirection.Top, ForeColor, ColorTranslator.ControlFaceColor, false);
         GraphicsEx.DrawString(
           g,
-          num,
+          label,
           new Rectangle(x, 0, w, Height),
           Font,
           BackColor,
