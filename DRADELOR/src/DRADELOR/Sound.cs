@@ -41,8 +41,7 @@ namespace DRADELOR
 
     public Sound Clone()
     {
-      Sound sound = new Sound(Name, FileName, Mute);
-      return sound;
+      return new Sound(Name, FileName, Mute);
     }
 
   }
