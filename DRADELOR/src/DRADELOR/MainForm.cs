@@ -137,7 +137,7 @@ namespace DRADELOR
             // miEditMode
             // 
             this.miEditMode.Text = "Edit mode";
-            this.miEditMode.Click += new System.EventHandler(this.menuItem5_Click);
+            this.miEditMode.Click += new System.EventHandler(this.miEditMode_Click);
             // 
             // miPattern
             // 
@@ -523,7 +523,7 @@ namespace DRADELOR
         }
 
         #region Menu
-        private void menuItem5_Click(object sender, System.EventArgs e)
+        private void miEditMode_Click(object sender, System.EventArgs e)
 		{
 			// Passing the current Editable toggles the mode: an editable grid switches to play
 			// mode, otherwise to edit mode.
