@@ -34,8 +34,8 @@ namespace DRADELOR
         MenuItem miSounds;
         MenuItem miClearTrack;
         MenuItem miClearTracks;
-        MenuItem miMuteAll;
         MenuItem miActivateAll;
+        MenuItem miMuteAll;
         MenuItem miButtons;
         MenuItem miNewEmpty;
         MenuItem miNewClone;
@@ -95,8 +95,8 @@ namespace DRADELOR
             this.miSettings = new System.Windows.Forms.MenuItem();
             this.miSounds = new System.Windows.Forms.MenuItem();
             this.miTrack = new System.Windows.Forms.MenuItem();
-            this.miMuteAll = new System.Windows.Forms.MenuItem();
             this.miActivateAll = new System.Windows.Forms.MenuItem();
+            this.miMuteAll = new System.Windows.Forms.MenuItem();
             this.miClearTrack = new System.Windows.Forms.MenuItem();
             this.miClearTracks = new System.Windows.Forms.MenuItem();
             this.miOptions = new System.Windows.Forms.MenuItem();
@@ -182,21 +182,21 @@ namespace DRADELOR
             // 
             // miTrack
             // 
-            this.miTrack.MenuItems.Add(this.miMuteAll);
             this.miTrack.MenuItems.Add(this.miActivateAll);
+            this.miTrack.MenuItems.Add(this.miMuteAll);
             this.miTrack.MenuItems.Add(this.miClearTrack);
             this.miTrack.MenuItems.Add(this.miClearTracks);
             this.miTrack.Text = "Track";
             // 
-            // miMuteAll
-            // 
-            this.miMuteAll.Text = "Un-mute All";
-            this.miMuteAll.Click += new System.EventHandler(this.miActivateAll_Click);
-            // 
             // miActivateAll
             // 
-            this.miActivateAll.Text = "Mute All";
-            this.miActivateAll.Click += new System.EventHandler(this.miMuteAll_Click);
+            this.miActivateAll.Text = "Un-mute All";
+            this.miActivateAll.Click += new System.EventHandler(this.miActivateAll_Click);
+            // 
+            // miMuteAll
+            // 
+            this.miMuteAll.Text = "Mute All";
+            this.miMuteAll.Click += new System.EventHandler(this.miMuteAll_Click);
             // 
             // miClearTrack
             // 
