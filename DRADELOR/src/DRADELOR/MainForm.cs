@@ -600,7 +600,7 @@ namespace DRADELOR
         private void vcBpm_TextChanged(object sender, EventArgs e)
         {
             if (vcBpm.Value == 0) throw new Exception("BPM = 0");
-            mMachine.Mixer.BPM = (int)vcBpm.Value;
+            mMachine.Mixer.BPM = vcBpm.Value;
         }
 
         private void cbPatterns_SelectedIndexChanged(object sender, solneVo.Controls.EventArgsSelectedIndexChanged e)
