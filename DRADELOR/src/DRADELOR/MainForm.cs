@@ -463,7 +463,7 @@ namespace DRADELOR
             {
                 // Invoke moves the bar update onto the form's thread, whichever thread raised
                 // OnTick. The IsPlaying check skips ticks that arrive after a stop.
-                this.Invoke((EventHandler) delegate(object au, EventArgs g)
+                this.Invoke((EventHandler) delegate
                     {
                         barControl1.Position = mMachine.TickCount;
                     });
