@@ -54,12 +54,12 @@ namespace solneVo.Controls
         }
 
         /// <summary>
-        /// Enter (char 13) is marked handled, so the edit field does not process it after raising
+        /// Enter is marked handled, so the edit field does not process it after raising
         /// ButtonClick.
         /// </summary>
         void m_TextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == (char) 13)
+            if (e.KeyChar == (char)Keys.Return)
             {
                 OnButtonClick(this, new System.EventArgs());
                 e.Handled = true;
