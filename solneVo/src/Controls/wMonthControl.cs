@@ -576,7 +576,7 @@ namespace solneVo.Controls
         /// </summary>
         public void Display(DateTime val, bool visible, int x, int y, Color backColor, Color foreColor)
         {
-            Const.DaysCell.Width = (Width - 4) / 7;
+            Const.DaysCell.Width = (Width - 4) / Const.NumCols;
             Enabled = visible;
 
             if (visible)
