@@ -165,8 +165,7 @@ namespace solneVo.Controls
 
             // YearCal
             text = m_curSel.ToString("yyyy");
-            Size year;
-            year = g.MeasureString(text, Font).ToSize();
+            Size year = g.MeasureString(text, Font).ToSize();
             m_rcYear.X = (x + s.Width) - year.Width;
             m_rcYear.Y = y;
             m_rcYear.Width = year.Width;
