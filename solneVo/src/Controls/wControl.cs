@@ -291,14 +291,13 @@ namespace solneVo.Controls
 			}
 			if (Border.Mode != BorderMode.None)
 			{
-				Color[] edgeColors = null;
 				Color borderColor = (Focused ? ColorTranslator.ForeColor : ColorTranslator.ControlFaceColor);
 				IwControl parent = Parent;
 				// Edge colors are sampled from the buffer behind this control at its Bounds. When
 				// the parent sits inside another container that is not the top-level control, the
 				// grandparent's buffer is used.
 				Bitmap bufImg = ((parent.Parent != null && (object)parent.Parent != parent.TopLevelControl) ? Parent.Parent.BufferImage : Parent.BufferImage);
-				edgeColors = BitmapEx.GetEdgeColors(bufImg, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+				Color[] edgeColors = BitmapEx.GetEdgeColors(bufImg, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
 				GraphicsEx.DrawRectangle(g, edgeColors, borderColor, 0, 0, Width, Height, BorderMode.FixedSingle, Border.Edge);
 			}
 		}
