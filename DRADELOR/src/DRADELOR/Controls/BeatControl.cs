@@ -199,11 +199,11 @@ namespace DRADELOR.Controls
           Rectangle row = CellRect(r, 0, rows, columns);
           row.X += 2;
           row.Width = Width - row.X;
-          Color text = tracks[r].Mute ? faded : ForeColor;
+          Color textColor = tracks[r].Mute ? faded : ForeColor;
           // A halo in BackColor keeps the name readable over set and unset cells.
           foreach (Point d in new Point[] { new Point(-1, 0), new Point(1, 0), new Point(0, -1), new Point(0, 1) })
             GraphicsEx.DrawString(g, tracks[r].Name, new Rectangle(row.X + d.X, row.Y + d.Y, row.Width, row.Height), nameFont, BackColor, StringAlignment.Near, StringAlignment.Center, 0, 0);
-          GraphicsEx.DrawString(g, tracks[r].Name, row, nameFont, text, StringAlignment.Near, StringAlignment.Center, 0, 0);
+          GraphicsEx.DrawString(g, tracks[r].Name, row, nameFont, textColor, StringAlignment.Near, StringAlignment.Center, 0, 0);
         }
 
       if (editable && cursorTrack < rows && cursorTick < columns)
