@@ -127,7 +127,7 @@ namespace solneVo.Controls
             DrawBack(g, xItem + difX - tBorder, 2, (int)pLength.Width + 2 * tBorder, ctrl.Height - 4, ColorTranslator.BrightColor(ctrl.BackColor, -40), ctrl.ForeColor, FillTypeEnum.GradientLabel, FillDirection.TopToBottom);
             //draw text
             Brush.Color = ctrl.BackColor;
-            g.DrawString(s, ctrl.Font, Brush, Convert.ToSingle(xItem + difX), Convert.ToSingle(yItem));
+            g.DrawString(s, ctrl.Font, Brush, xItem + difX, yItem);
         }
 
         public static void DrawBack(Graphics g, int x, int y, int width, int height, Color color, Color backColor, FillTypeEnum gradientType, FillDirection fillDirection)
