@@ -144,9 +144,7 @@ namespace solneVo.Controls
         public static void DrawBack(Graphics g, Control ctrl, FillTypeEnum gradientType, FillDirection fillDirection, byte pCenterHeight)
         {
             Color color = IsFocusedChild(ctrl) ? ColorTranslator.BrightColor(ctrl.BackColor, -30) : SystemColors.ScrollBar;
-            Rectangle rect = new Rectangle();
-            rect = ctrl.ClientRectangle;
-            DrawBack(g, rect, color, ctrl.BackColor, gradientType, fillDirection, pCenterHeight);
+            DrawBack(g, ctrl.ClientRectangle, color, ctrl.BackColor, gradientType, fillDirection, pCenterHeight);
         }
 
         public static void DrawBack(Graphics g, Rectangle rect, Color color, Color backColor, FillTypeEnum gradientType, FillDirection fillDirection, byte pCenterHeight)
