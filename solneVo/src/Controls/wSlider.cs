@@ -76,15 +76,15 @@ namespace solneVo.Controls
                 GraphicsEx.DrawLine(g, Color.WhiteSmoke, 1, half + 1, 1, half + 1, this.Height - 2);
             }
             // draw
-            Color br = this.Focused ? ColorTranslator.BrightColor(GradientColor, -70) : GradientColor;
-            GraphicsEx.GradientTwoLines(g, rt, br, FillDirection.TopToBottom);
+            Color thumbColor = this.Focused ? ColorTranslator.BrightColor(GradientColor, -70) : GradientColor;
+            GraphicsEx.GradientTwoLines(g, rt, thumbColor, FillDirection.TopToBottom);
             // caption
             if (ShowValue == SliderShowValueEnum.Alway || (Focused && ShowValue == SliderShowValueEnum.OnlyFocused))
             {
                 GraphicsEx.DrawString(g, Value.ToString(), rt, this.Font, Focused ? BackColor : ForeColor, StringAlignment.Center, StringAlignment.Center, 0, 0);
             }
             // border
-            GraphicsEx.DrawRectangle(g, BackColor, ColorTranslator.BrightColor(br, -70), rt.X, rt.Y, rt.Width, rt.Height, BorderMode.Fixed3D, true);
+            GraphicsEx.DrawRectangle(g, BackColor, ColorTranslator.BrightColor(thumbColor, -70), rt.X, rt.Y, rt.Width, rt.Height, BorderMode.Fixed3D, true);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
