@@ -85,7 +85,7 @@ namespace solneVo.Controls
             try
             {
                 // Focused controls get their back colour brightened by 70.
-                Color cc = (wControl.Focused) ? ColorTranslator.BrightColor(wControl.BackColor, 70) : wControl.BackColor;
+                Color backColor = (wControl.Focused) ? ColorTranslator.BrightColor(wControl.BackColor, 70) : wControl.BackColor;
 
                 if (GradientType == FillTypeEnum.GradientLabel)
                 {
@@ -95,8 +95,8 @@ namespace solneVo.Controls
                 }
 
                 // Reverse swaps which colour goes to the centre and which to the edge.
-                Color clCenter = (Reverse) ? GradientColorTo : cc;
-                Color clDownLeft = (!Reverse) ? GradientColorTo : cc;
+                Color clCenter = (Reverse) ? GradientColorTo : backColor;
+                Color clDownLeft = (!Reverse) ? GradientColorTo : backColor;
                 
                 GraphicsEx.FillRectangle(g, wControl.ClientRectangle, GradientType, GradientFillDirection, clCenter, clDownLeft, true);
             }
